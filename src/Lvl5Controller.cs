@@ -1,0 +1,265 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Lvl5Controller : BaseGameController
+{
+    public LocalPlayerSO lvlEnemy;
+
+    public UnitData[] towersSets;
+    public UnitData[] unitsSets;
+
+
+
+    public UnitData[] enemyUnits;
+
+    public CoinsCollector[] coinsCollectors;
+    public CoinsSettings coinsSet;
+
+    public string dialogFile;
+    public BaseAI ai;
+
+    public PosterDialog poster;
+
+    private DialogXMLParser parsedDialog;
+    private int gameResult;
+
+    string prevSeq = "";
+    string dialogueSeq;
+
+
+    float seqTime = 0;
+
+    protected override void InitPlayers()
+    {
+        if (MyLocalPlayer.inst != null)
+        {
+            teams[0].playerInfo = CreateLoclaPlayerInfo();
+        }
+        else
+        {
+            teams[0].playerInfo = CreatePlayerBySO(localPlayer);
+        }
+
+        var playerInfo = CreatePlayerBySO(lvlEnemy);
+        if (playerInfo.primaryColorNum == teams[0].playerInfo.primaryColorNum)
+        {
+            var primaryColorNum = playerInfo.primaryColorNum;
+            playerInfo.primaryColorNum = playerInfo.secondaryColorNum;
+            playerInfo.secondaryColorNum = primaryColorNum;
+        }
+        teams[1].playerInfo = playerInfo;
+
+        for (var i = 0; i < teams.Length; i++)
+        {
+            teams[i].color = playerColors.GetColor(teams[i].playerInfo.primaryColorNum);
+            teams[i].flagTexture = teams[i].playerInfo.flagTexture;
+        }
+    }
+
+    protected override void InitArmies()
+    {
+
+        var units = GetLocalArmy(unitsSets);
+
+
+        teams[0].army = units;
+        PopulateUnitPool(units);
+
+        teams[1].army = enemyUnits;
+        PopulateUnitPool(enemyUnits);
+        for (var i = 0; i < teams.Length; i++)
+        {
+            teams[i].tower = InstTower(i, towersSets[i]);
+        }
+    }
+
+    public override void GameOver(int result)
+    {
+        for (int i = 0; i < teams.Length; i++)
+        {
+            teams[i].Disable();
+        }
+
+        gameResult = result;
+        if (result >= 0)
+        {
+            InGameUI.inst.dialogWindow.ShowDialog(parsedDialog.sequences[1], 1);
+        }
+        else
+        {
+            base.GameOver(result);
+        }
+    }
+
+    void GameOverAfterDialogue(int result)
+    {
+        base.GameOver(result);
+        if (result > 0 && MyLocalPlayer.inst != null)
+        {
+            var dat = MyLocalPlayer.inst.GetUnit(TowerType.Druid.ToString());
+            if (dat != null)
+            {
+                if (dat.progress <= 0)
+                {
+                    allArmy.GetUnitDataBySerData(dat).AddCards(1);
+                }
+            }
+            else
+            {
+                allArmy.GetDefaultUnit(TowerType.Druid.ToString()).AddCards(1);
+            }
+
+            bool newceil = MyLocalPlayer.inst.UpdateProgress(0, 4);
+            if (SparksNet.inst != null && newceil)
+            {
+                SparksNet.inst.myPlayer.AddChest(0);
+            }
+        }
+    }
+
+
+    public override void Restart()
+    {
+        base.Restart();
+       
+        foreach (var wt in lvlObjs.watchTowers)
+        {
+            wt.Init();
+        }
+
+        dialogueSeq = "Init";
+        myTeam.coinsCollector.StartSpawner();
+        enemyTeam.coinsCollector.StartSpawner();
+
+        CameraController.inst.ShowPosition(myTeam.tower.transform.position, 10);
+        ai.Init(enemyTeam, myTeam);
+        ai.DisableBehaviour();
+
+    }
+
+    protected override void TeamsInit()
+    {
+        for (int i = 0; i < teams.Length; i++)
+        {
+            teams[i].coinsCollector = coinsCollectors[i];
+            teams[i].coinsCollector.team = teams[i];
+            teams[i].coinsCollector.Init(coinsSet);
+        }
+        myTeam.coinsCollector.StartSpawner();
+        enemyTeam.coinsCollector.StartSpawner();
+
+        base.TeamsInit();
+
+    }
+
+    public override void TowerDestroyed(BaseTower tower)
+    {
+        base.TowerDestroyed(tower);
+
+    }
+
+    public override void AllPlayersReady()
+    {
+        base.AllPlayersReady();
+
+        dialogueSeq = "Init";
+        ai.Init(enemyTeam, myTeam);
+        ai.DisableBehaviour();
+    }
+
+
+    private void OnDialogSequenceEnd(int seq)
+    {
+        switch (seq)
+        {
+            case 0:
+                {
+                    dialogueSeq = "Init";
+                }
+                break;
+            case 1:
+                {
+                    GameOverAfterDialogue(gameResult);
+                }
+                break;
+            default:
+                break;
+        }
+
+    }
+
+
+
+
+    void SlowUpdate()
+    {
+        switch (dialogueSeq)
+        {
+            case "Init":
+                ai.EnableBehaviour();
+                dialogueSeq = "WaitForEndOfGame";
+
+                break;
+            case "WaitForEndOfGame":
+                break;
+        }
+
+        seqTime += 0.2f;
+        if (prevSeq != dialogueSeq)
+        {
+            seqTime = 0;
+        }
+        prevSeq = dialogueSeq;
+
+    }
+
+    IEnumerator SlowUpdateCoroutine()
+    {
+        while (true)
+        {
+            SlowUpdate();
+            yield return new WaitForSecondsRealtime(0.2f);
+        }
+
+    }
+
+    protected override void Init()
+    {
+
+        base.Init();
+
+        foreach (var wt in lvlObjs.watchTowers)
+        {
+            wt.Init();
+        }
+
+        dialogueSeq = "";
+
+        StartCoroutine(SlowUpdateCoroutine());
+
+
+        InGameUI.inst.dialogWindow.onDialogSequenceEnd += OnDialogSequenceEnd;
+
+        parsedDialog = DialogXMLParser.Load(dialogFile);
+
+
+        CameraController.inst.ShowPosition(myTeam.tower.transform.position, 10.0f);
+
+
+
+
+        poster.ShowPoster(parsedDialog.sequences[0]);
+
+
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        if (InGameUI.inst != null && InGameUI.inst.dialogWindow != null)
+        {
+            InGameUI.inst.dialogWindow.onDialogSequenceEnd -= OnDialogSequenceEnd;
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using UnityEngine;
+using GameSparks.Core;
+public partial class UnitSpawner {
+	public class SpawnEventData {
+		public string key;
+		public int    lvl;
+		public string netId;
+	}
+}
+
+namespace MessagePack.Formatters {
+	public sealed class UnitSpawner_SpawnEventDataFormatter : MessagePack.Formatters.IMessagePackFormatter<global::UnitSpawner.SpawnEventData>
+	{
+	    readonly global::MessagePack.Internal.AutomataDictionary ____keyMapping;
+	    readonly byte[][] ____stringByteKeys;
+	
+	    public UnitSpawner_SpawnEventDataFormatter()
+	    {
+	        this.____keyMapping = new global::MessagePack.Internal.AutomataDictionary()
+	        {
+				{"0",0},
+				{"1",1},
+				{"2",2}
+	        };
+	
+	        this.____stringByteKeys = new byte[][]
+	        {
+			   global::MessagePack.MessagePackBinary.GetEncodedStringBytes("0"),
+			   global::MessagePack.MessagePackBinary.GetEncodedStringBytes("1"),			   
+			   global::MessagePack.MessagePackBinary.GetEncodedStringBytes("2")	           
+	        };
+	    }
+	
+	    public int Serialize(ref byte[] bytes, int offset, global::UnitSpawner.SpawnEventData value, global::MessagePack.IFormatterResolver formatterResolver)
+	    {
+	        if (value == null)
+	        {
+	            return global::MessagePack.MessagePackBinary.WriteNil(ref bytes, offset);
+	        }
+	
+	        var startOffset = offset;
+	        offset += global::MessagePack.MessagePackBinary.WriteFixedMapHeaderUnsafe(ref bytes, offset, 3);
+	
+	        offset += global::MessagePack.MessagePackBinary.WriteRaw(ref bytes, offset, ____stringByteKeys[0]);
+	        offset += formatterResolver.GetFormatterWithVerify<string>().Serialize(ref bytes, offset, value.key, formatterResolver);
+	        offset += global::MessagePack.MessagePackBinary.WriteRaw(ref bytes, offset, ____stringByteKeys[1]);
+	        offset += global::MessagePack.MessagePackBinary.WriteInt32(ref bytes, offset, value.lvl);
+	        offset += global::MessagePack.MessagePackBinary.WriteRaw(ref bytes, offset, ____stringByteKeys[2]);
+	        offset += formatterResolver.GetFormatterWithVerify<string>().Serialize(ref bytes, offset, value.netId, formatterResolver);
+	
+	        return offset - startOffset;
+	    }
+
+	    public global::UnitSpawner.SpawnEventData Deserialize(byte[] bytes, int offset, global::MessagePack.IFormatterResolver formatterResolver, out int readSize)
+	    {
+	        if (global::MessagePack.MessagePackBinary.IsNil(bytes, offset))
+	        {
+	            readSize = 1;
+	            return null;
+	        }
+	
+	        var startOffset = offset;
+			var length = MessagePackBinary.ReadMapHeader(bytes, offset, out readSize);
+			offset += readSize;
+
+			string __key__ = default(string);
+			int __lvl__ = default(int);
+			string __netId__ = default(string);
+
+			for (int i = 0; i < length; i++)
+			{
+				var stringKey = global::MessagePack.MessagePackBinary.ReadStringSegment(bytes, offset, out readSize);
+				offset += readSize;
+
+				int key;
+				if (!____keyMapping.TryGetValueSafe(stringKey, out key))
+				{
+					readSize = MessagePackBinary.ReadNextBlock(bytes, offset);
+				}
+				else
+				{
+				switch (key)
+				{
+				
+	                case 0:
+	                    __key__ = formatterResolver.GetFormatterWithVerify<string>().Deserialize(bytes, offset, formatterResolver, out readSize);
+	                    break;
+	                case 1:
+	                    __lvl__ = global::MessagePack.MessagePackBinary.ReadInt32(bytes, offset, out readSize);
+	                    break;
+	                case 2:
+	                    __netId__ = formatterResolver.GetFormatterWithVerify<string>().Deserialize(bytes, offset, formatterResolver, out readSize);
+	                    break;
+				default:
+                    readSize = MessagePackBinary.ReadNextBlock(bytes, offset);
+                    break;
+				}
+				}
+
+				offset += readSize;
+			}
+
+			readSize = offset - startOffset;
+
+			var ____result = new global::UnitSpawner.SpawnEventData();
+			____result.key = __key__;
+			____result.lvl = __lvl__;
+			____result.netId = __netId__;
+	        return ____result;
+	    }
+	}
+}

@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class PartFxPlayer : MonoBehaviour
+{
+    public ParticleSystem[] systems;
+
+    public void Play()
+    {
+        gameObject.SetActive(true);
+
+        foreach (var system in systems)
+        {
+            system.Play();
+        }
+    }
+
+    void Update()
+    {
+        bool flag = false;
+        foreach (var system in systems)
+        {
+            flag = system.isPlaying;
+            break;
+        }
+        if (!flag)
+        {
+            IPoolable poolable = GetComponent<IPoolable>();
+            if (poolable != null)
+            {
+                poolable.ReturnToPool ();
+            }
+            else
+            {
+                Destroy(gameObject);
+            }
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+public class StoneCtrl : MonoBehaviour
+{
+    protected SoundUser soundUser = new SoundUser();
+
+	private SplineCurve curve = new SplineCurve();
+	public float speed;
+	public float rotSpeed;
+	public SpriteRenderer sr;
+	public PicturesSO stones;
+	public SoundPreset hitSound;
+
+	private Vector2 sourcePos;
+
+	private Collider2D target;
+
+    private IDamagable targetUnit;
+
+    private float damage;
+
+	private bool launched;
+
+	private float targetDist;
+
+	private float dist;
+
+	private Vector2 targPos;
+
+	private void OnGameEnd(bool value)
+	{
+		if (value)
+		{
+			Destroy();
+		}
+	}
+
+	private void TargetLost(IDamagable targ)
+	{
+		if (targ == targetUnit)
+		{
+			targetUnit = null;
+			target = null;
+		}
+	}
+
+    public void Launch(Vector2 _source, IDamagable _unit, float _damage, int lvl)
+	{
+		BaseGameController.inst.gameOver.Event += OnGameEnd;
+		sourcePos = _source;
+		target = _unit.GetGameObject().GetComponent<Collider2D>();
+        targetUnit = _unit;
+        targetUnit.OnDeadEvtReg(TargetLost);
+		damage = _damage;
+		dist = 0f;
+		targetDist = Vector2.Distance(sourcePos, target.bounds.center);
+		launched = true;
+		base.transform.position = _source;
+        sr.sprite = stones.GetPict(lvl);
+        base.transform.Rotate(Const.V3_FWD, Random.Range(-180f, 180f));
+        gameObject.SetActive(true);
+    }
+
+	public static Vector2 CalcMed(Vector2 _targetPos, Vector2 _sourcePos)
+	{
+		Vector2 normalized = Vector3.Cross(_targetPos - _sourcePos, Const.V3_FWD).normalized;
+        float num = _sourcePos.x - _targetPos.x;
+		Vector2 result = Vector2.Lerp(_sourcePos, _targetPos, 0.5f) + normalized * Mathf.Pow(Mathf.Abs(num) * 0.33f, 1.5f) * Mathf.Sign(num);
+        return result;
+	}
+
+	private void Destroy()
+	{
+        if (targetUnit != null)
+        {
+            targetUnit.OnDeadEvtUnReg(TargetLost);
+        }
+		BaseGameController.inst.gameOver.Event -= OnGameEnd;
+		launched = false;
+		IPoolable component = GetComponent<IPoolable>();
+		if (component != null)
+		{
+			component.ReturnToPool();
+		}
+		else
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+		}
+	}
+
+	private void Update()
+	{
+		if (!launched) return;
+		if (dist < targetDist)
+		{
+            if (targetUnit != null)
+            {
+                if (!targetUnit.IsActive())
+                {
+                    targetUnit = null;
+                    target = null;
+                }
+            }
+            if ( target != null)
+			{
+				targPos = target.bounds.center;
+            }
+
+            Vector2 controlPoint = CalcMed(targPos, sourcePos);
+			dist += speed * Time.deltaTime;
+			Vector2 position = curve.GetPosition(sourcePos, controlPoint, targPos, dist / targetDist);
+			transform.Rotate(Const.V3_FWD, rotSpeed * Time.deltaTime);
+			transform.position = position;
+			return;
+		}
+		launched = false;
+        if (targetUnit != null)
+        {
+            soundUser.SetPreset(hitSound);
+            soundUser.SetTrans(transform);
+            soundUser.PlayRandom(0f, null);
+            targetUnit.Damage(damage);
+        }
+        Destroy();
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TestClass : MonoBehaviour
+{
+
+    public void Test()
+    {
+        Debug.LogError("class1");
+    }
+
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class WeakUnitCtrl : UnitController
+{
+    [Space(5), Header("Weak Values")]
+    public Collider2D bodyCollider;
+    public Collider2D attackCollider;
+
+    ContactFilter2D hitFilter = new ContactFilter2D();
+    Collider2D[] hitsBuf = new Collider2D[1];
+
+    protected override void FastUpdateBehaviour()
+    {
+        base.FastUpdateBehaviour();
+        if (!behaviourEnabled)
+            return;
+
+        if (forwardObstacle || (!isLanded && grounded))
+            Move(0);
+        else
+            Move(targetDirection);
+    }
+
+    protected override void UpdateBehaviour()
+    {
+        base.UpdateBehaviour();
+        if (!behaviourEnabled)
+            return;
+
+        if (canAttack && isLanded && !jumpPreparation)
+        {
+            if (attackCollider.OverlapCollider(hitFilter, hitsBuf) > 0)
+            {
+                var capturable = hitsBuf[0].GetComponent<ICapturable>();
+                if (capturable != null && TryCapture(capturable, false))
+                    return;
+
+                var damage = hitsBuf[0].GetComponent<IDamagable>();
+                if (damage != null)
+                {
+                    var team = damage.GetTeam();
+                    if (team != enemy && damage.IsRepairable() && !lockUnit)
+                    {
+                        Heal(damage, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                        return;
+                    }
+                    if (team != this.team)
+                    {
+                        atackedEnemy = damage;
+                        Atack(damage, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                        return;
+                    }
+                }
+            }
+            OrientTo(enemy.GetTarget().position);
+        }
+    }
+
+    public override void PostInit()
+    {
+        gameObject.SetActive(true);
+
+        hitFilter.useLayerMask = true;
+        hitFilter.layerMask = LayerMask.GetMask("NeutralWatchTower");
+        hitFilter.layerMask |= enemy.settings.units | enemy.settings.tower | enemy.settings.other | enemy.settings.watchTower;
+
+        base.PostInit();
+    }
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "WizardFireUnitSet", menuName = "Settings/Units/Orks/WizardFireUnitSet")]
+public class WizardFireUnitSettings : UnitSettings
+{
+	[Space(5), Header("WizardFire parameters")]
+	public float magicDamageMin;
+	public float magicDamageMax;
+	public float magicAtackRate;
+	public float atackRange;
+	public float dmgRad;
+
+	protected override void CalcValues()
+	{
+		base.CalcValues();
+
+		avgDamage = (magicDamageMin + magicDamageMax) * 0.5f;
+		damagePerSec = avgDamage / magicAtackRate;
+		rangeDps = (magicDamageMin + magicDamageMax) * 0.5f / magicAtackRate;
+		range = true;
+	}
+
+	public override string GetDispParamStr(int num)
+	{
+		switch (num)
+		{
+			case 7:
+				return (((magicDamageMin + magicDamageMax) * 0.5f)).ToString("F1");
+			case 8:
+				return (((magicDamageMin + magicDamageMax) * 0.5f)/ magicAtackRate).ToString("F1");
+
+			default:
+				return base.GetDispParamStr(num);
+		}
+	}
+
+	public override float GetDispParam(int num)
+	{
+		switch (num)
+		{
+			case 7:
+				return (magicDamageMin + magicDamageMax) * 0.5f;
+			case 8:
+				return (magicDamageMin + magicDamageMax) * 0.5f / magicAtackRate;
+			default:
+				return base.GetDispParam(num);
+		}
+	}
+
+	public override void Apply(int t = -1, bool net = false)
+	{
+		base.Apply(2, net);
+	}
+}
