@@ -1,0 +1,126 @@
+// The example: does the engine's part. It registers the scene builders, loads the scene named on the command
+// line, runs the player loop and feeds the player's timed actions.
+//   dotnet run --project example -- SCENE [--seconds N] [--seed N] [--do "T:ACTION ..."]
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        Options opt = Options.Parse(args);
+        if (opt == null)
+        {
+            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--do \"T:ACTION ...\"]");
+            return 2;
+        }
+        Scenes.RegisterAll();
+        if (!new List<string>(Engine.SceneNames).Contains(opt.scene))
+        {
+            Console.WriteLine("Unknown scene '" + opt.scene + "'. Known scenes: " + string.Join(", ", Engine.SceneNames));
+            return 1;
+        }
+        UnityEngine.Random.InitState(opt.seed);
+        Engine.LoadScene(opt.scene);
+        Run(opt);
+        Engine.Quit();
+        return 0;
+    }
+
+    static void Run(Options opt)
+    {
+        int next = 0;
+        float nextStatus = 1f;
+        float end = opt.seconds;
+        while (Time.unscaledTime < end - Engine.frameTime * 0.5f)
+        {
+            Engine.Step();
+            while (next < opt.actions.Count && opt.actions[next].time <= Time.unscaledTime + 1e-4f)
+            {
+                TimedAction a = opt.actions[next++];
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0:0.00}s] > {1}", Time.unscaledTime, a.text));
+                if (!Actions.Do(a.verb, a.args))
+                    Console.WriteLine("  unknown action: " + a.verb);
+            }
+            if (Time.unscaledTime >= nextStatus - 1e-4f)
+            {
+                nextStatus += 1f;
+                Actions.Status();
+            }
+        }
+    }
+
+    public class TimedAction
+    {
+        public float time;
+        public string verb;
+        public string[] args;
+        public string text;
+    }
+
+    class Options
+    {
+        public string scene;
+        public float seconds = 10f;
+        public int seed;
+        public List<TimedAction> actions = new List<TimedAction>();
+
+        public static Options Parse(string[] args)
+        {
+            if (args.Length == 0)
+                return null;
+            Options o = new Options();
+            o.scene = args[0];
+            for (int i = 1; i < args.Length; i++)
+            {
+                if (args[i] == "--seconds" && i + 1 < args.Length)
+                    o.seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "--seed" && i + 1 < args.Length)
+                    o.seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "--do" && i + 1 < args.Length)
+                    o.AddActions(args[++i]);
+                else
+                    return null;
+            }
+            o.actions.Sort((a, b) => a.time.CompareTo(b.time));
+            return o;
+        }
+
+        // "2:ready 3:spawn 0 5.5:tap 4 -2": each action starts with its time in seconds and a colon.
+        void AddActions(string text)
+        {
+            TimedAction current = null;
+            List<string> words = new List<string>();
+            foreach (string w in text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int colon = w.IndexOf(':');
+                float t;
+                if (colon > 0 && float.TryParse(w.Substring(0, colon), NumberStyles.Float, CultureInfo.InvariantCulture, out t))
+                {
+                    Close(current, words);
+                    current = new TimedAction();
+                    current.time = t;
+                    words.Clear();
+                    words.Add(w.Substring(colon + 1));
+                }
+                else if (current != null)
+                {
+                    words.Add(w);
+                }
+            }
+            Close(current, words);
+        }
+
+        void Close(TimedAction a, List<string> words)
+        {
+            if (a == null || words.Count == 0)
+                return;
+            a.verb = words[0];
+            a.args = words.GetRange(1, words.Count - 1).ToArray();
+            a.text = string.Join(" ", words);
+            actions.Add(a);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// The scene builders: each stands in for a Unity scene file and its assets, built in code.
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void RegisterAll()
+    {
+    }
+}

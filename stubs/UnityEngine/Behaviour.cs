@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.Behaviour (Unity engine, not rebuilt).
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        internal bool isEnabled = true;
+
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (isEnabled == value)
+                    return;
+                isEnabled = value;
+                MonoBehaviour mb = this as MonoBehaviour;
+                if (mb != null && !destroyed)
+                    Engine.Refresh(mb);
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return isEnabled && !destroyed && gameObject.activeInHierarchy; }
+        }
+    }
+}

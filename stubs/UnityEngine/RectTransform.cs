@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.RectTransform (Unity engine, not rebuilt).
+namespace UnityEngine
+{
+    public class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition;
+        public Vector2 sizeDelta;
+    }
+}
