@@ -15,7 +15,7 @@ public class CastPerfTest : MonoBehaviour
 
         }
         sw.Stop();
-        Debug.Log("test = " + sw.ElapsedMilliseconds + " ms");
+        UnityEngine.Debug.Log("test = " + sw.ElapsedMilliseconds + " ms");
     }
 
     // Start is called before the first frame update

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Lowscope.Saving;
 using System.Collections;
 using System;
 using System.Collections.Generic;

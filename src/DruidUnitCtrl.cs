@@ -250,7 +250,7 @@ public class DruidUnitCtrl : UnitController
             }
             if(!lockUnit)
                 OrientTo(enemy.GetTarget().position);
-        }, projectileSpawnCallback: () =>
+        }, _magicCallback: () =>
         {
             magic = projectilePool.inst.GetObject("DruidMagic").GetComp<DruidMagicCtrl>();
             magic.Init((unitAnim as UnitAnimation.DruidUnitAnim).GetMagicPosition(), unit, damage);

@@ -1,4 +1,3 @@
-using Lowscope.Saving;
 using UnityEngine;
 
 public class LanceCtrl : MonoBehaviour {

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using GameSparks.Core;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 
 public class Lvl19Controller : BaseGameController

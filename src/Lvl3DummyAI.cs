@@ -27,7 +27,7 @@ public class Lvl3DummyAI : BaseAI
     public void SpawnArchAroundWatchTower()
     {
         var data = team.army[archNumInArmy];
-        team.AddEnergy(data.settings.price);
+        team.AddEnergy(((UnitSettings)data.settings).price);
         team.spawner.spawners[archNumInArmy].Spawn(data);
         team.units[team.units.Count - 1].transform.position = archSpawnPos;
     }

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using MessagePack;
-using Lean.Pool;
-using Lowscope.Saving;
 
 public class OrkGiantUnitCtrl : UnitController {
     [Space(5f)]

@@ -16,7 +16,7 @@ public class SettingsCurveTest : MonoBehaviour
         {
             test = false;
 
-            set = allArmy.GetUnit(testKey, testProg);
+            set = allArmy.GetUnit(testKey, testProg) as UnitSettings;
             actHealth = set.health;
             actRangeDamageMax = ((ArcherUnitSettings)set).rangeDamageMax;
         }

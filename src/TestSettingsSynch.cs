@@ -197,7 +197,7 @@ public class TestSettingsSynch : MonoBehaviour
     private void SendUO(UnitSettings set, int index)
     {
 
-        var s = ((OrkUnitSettings)set);
+        var s = ((UnitSettings)set);
         var evt = new UOEvtClass()
         {
             index = index,
@@ -295,7 +295,7 @@ public class TestSettingsSynch : MonoBehaviour
     }
     private void RecUO(UOEvtClass data)
     {
-        var set = (OrkUnitSettings)uSettings[data.index];
+        var set = (UnitSettings)uSettings[data.index];
         set.armor = data.armor;
         set.atackDamageMin = data.atackDamageMin;
         set.atackDamageMax = data.atackDamageMax;
@@ -305,7 +305,7 @@ public class TestSettingsSynch : MonoBehaviour
         set.health = data.health;
         set.moveSpeed = data.moveSpeed;
         set.price = data.price;
-        set.Apply(OrkUnitSettings.SettingsType.ork, true);
+        set.Apply(UnitSettings.SettingsType.ork, true);
     }
 
 

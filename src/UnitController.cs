@@ -1077,7 +1077,7 @@ public class UnitController : MonoBehaviour, IDamagable
         if (moveDirection != 0 && !lockUnit && !lockMovements)
         {
             SetDirection(moveDirection > 0);
-            unitAnim.Walk();
+            unitAnim.Walk(1f);
             if (!grounded)
             {
                 velocity.x = actMoveSpeed * 0.75f * moveDirection; ;

@@ -4,6 +4,10 @@ using System;
 
 public class UnitSettings : BaseSettings
 {
+    public static class SettingsType
+    {
+        public const int weak = 1, archer = 2, giant = 3, soldier = 4, ork = 5, none = -1;
+    }
 
     public float price; // cell cost
     //need for AI turn speed

@@ -55,7 +55,7 @@ public class UserGameInput : MonoBehaviour {
             var unitComp = cols[a].GetComponent<UnitController>();
             if (unitComp != null) {
                 units.Add(unitComp);
-                unitComp.PrepareJump();
+                unitComp.PrepareJump(jumpForce);
             }
         }
 

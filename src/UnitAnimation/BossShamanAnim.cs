@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Spine;
 using Spine.Unity;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using Spine.Unity.Examples;
 
 namespace UnitAnimation {
     public class LancerUnitAnim : UnitAnim {

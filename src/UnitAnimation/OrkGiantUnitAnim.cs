@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using Lowscope.Saving;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using Spine.Unity.AnimationTools;
 
 namespace UnitAnimation {
     public class OrkGiantUnitAnim : UnitAnim {

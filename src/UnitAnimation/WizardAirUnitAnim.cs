@@ -1,3 +1,4 @@
+using Spine;
 using Spine.Unity;
 using System;
 using UnityEngine;

@@ -1,16 +1,6 @@
 using UnityEngine;
 using GameSparks.Core;
 
-
-public partial class CoinsCollector {
-	public class SpawnEvtClass{
-		public int num;
-		public int value;
-		public Vector2 place;
-	}
-}
-
-
 namespace MessagePack.Formatters {
 	public sealed class CoinsCollector_SpawnEvtClassFormatter : MessagePack.Formatters.IMessagePackFormatter<global::CoinsCollector.SpawnEvtClass>
 	{

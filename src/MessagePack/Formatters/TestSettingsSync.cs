@@ -1,33 +1,6 @@
 using UnityEngine;
 using GameSparks.Core;
-public static class TestSettingsSynch {
-	public class UOEvtClass {
 
-		public int   index;
-		public float price;
-		public float buildTime;
-		public float health;
-		public float atackDamageMin ;
-		public float atackDamageMax ;
-		public float atackRate;
-		public float moveSpeed ;
-		public float armor ;
-		public float avoidence ;
-	}
-
-	public class UEvtClass {
-		public int   index;
-		public float price;
-		public float buildTime;
-		public float health;
-		public float atackDamageMin ;
-		public float atackDamageMax ;
-		public float atackRate;
-		public float moveSpeed ;
-		public float armor ;
-		public float avoidence ;
-	}
-}
 namespace MessagePack.Formatters {
 	public sealed class TestSettingsSynch_UOEvtClassFormatter : MessagePack.Formatters.IMessagePackFormatter<global::TestSettingsSynch.UOEvtClass>
 	{

@@ -1,20 +1,6 @@
 using UnityEngine;
 using GameSparks.Core;
 
-
-public static class TestSyncObj {
-	public class EventClass {
-		public string someName;
-		public Color color;
-	}
-
-	public class AutoUpadateClass{
-		public Vector2 pos;
-	}
-
-}
-
-
 namespace MessagePack.Formatters {
 	public sealed class TestSyncObj_AutoUpadateClassFormatter : MessagePack.Formatters.IMessagePackFormatter<global::TestSyncObj.AutoUpadateClass>
 	{

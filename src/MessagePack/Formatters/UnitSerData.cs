@@ -1,17 +1,5 @@
 using UnityEngine;
 using GameSparks.Core;
-[System.Serializable]
-[MessagePack.MessagePackObject ]
-public partial class UnitSerData {
-	[MessagePack.Key("uk")]
-	public string key;
-	[MessagePack.Key("lv")]
-	public int    lvl;
-	[MessagePack.Key("pr")]
-	public int progress;
-	[MessagePack.Key("ub")]
-	public int bools;
-}
 
 namespace MessagePack.Formatters {
 	public sealed class UnitSerDataFormatter : MessagePack.Formatters.IMessagePackFormatter<global::UnitSerData>
@@ -74,7 +62,7 @@ namespace MessagePack.Formatters {
 			offset += readSize;
 
 			string __key__ = default(string);
-			int __lvl__ = default(int);
+			int __lvl__ = -1;
 			int __progress__ = default(int);
 			int __bool__ = default(int);
 

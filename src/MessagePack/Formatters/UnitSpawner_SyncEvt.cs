@@ -1,12 +1,5 @@
 using UnityEngine;
 using GameSparks.Core;
-public partial class UnitSpawner {
-	public class SpawnEventData {
-		public string key;
-		public int    lvl;
-		public string netId;
-	}
-}
 
 namespace MessagePack.Formatters {
 	public sealed class UnitSpawner_SpawnEventDataFormatter : MessagePack.Formatters.IMessagePackFormatter<global::UnitSpawner.SpawnEventData>

@@ -1,0 +1,10 @@
+// Stand-in for Spine.Unity.SpineSkin (spine-unity inspector helper, not rebuilt): marks a field that names a Spine item.
+using System;
+
+namespace Spine.Unity
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SpineSkin : Attribute
+    {
+    }
+}

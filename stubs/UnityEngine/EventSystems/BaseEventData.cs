@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.EventSystems.BaseEventData (Unity UI, not rebuilt).
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+    }
+}
