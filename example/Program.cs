@@ -8,6 +8,20 @@ using UnityEngine;
 
 public static class Program
 {
+    // The actions and status lines of the scenes that add their own beside the battle's (Actions.Do, Actions.Status).
+    public static readonly List<Func<string, string[], bool>> actionHandlers = new List<Func<string, string[], bool>>();
+    public static System.Action sceneStatus;
+
+    static bool Do(string verb, string[] args)
+    {
+        if (Actions.Do(verb, args))
+            return true;
+        foreach (Func<string, string[], bool> handler in actionHandlers)
+            if (handler(verb, args))
+                return true;
+        return false;
+    }
+
     public static int Main(string[] args)
     {
         Options opt = Options.Parse(args);
@@ -41,13 +55,15 @@ public static class Program
             {
                 TimedAction a = opt.actions[next++];
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0:0.00}s] > {1}", Time.unscaledTime, a.text));
-                if (!Actions.Do(a.verb, a.args))
+                if (!Do(a.verb, a.args))
                     Console.WriteLine("  unknown action: " + a.verb);
             }
             if (Time.unscaledTime >= nextStatus - 1e-4f)
             {
                 nextStatus += 1f;
                 Actions.Status();
+                if (sceneStatus != null)
+                    sceneStatus();
             }
         }
     }

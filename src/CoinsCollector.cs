@@ -143,7 +143,7 @@ public class CoinsCollector : MonoBehaviour
         if (coins[num] != null)
             return;
 
-        PoolObject obj = coinsPool.inst.GetObject("Coin");
+        IPoolable obj = coinsPool.inst.GetObject("Coin");
         CoinCtrl coin = obj.GetComp<CoinCtrl>();
         coin.transform.position = spawnPoint;
         coin.Init(num, value, this);
@@ -184,7 +184,7 @@ public class CoinsCollector : MonoBehaviour
 
         if (coins[coinNum] == null)
         {
-            PoolObject obj = coinsPool.inst.GetObject("Coin");
+            IPoolable obj = coinsPool.inst.GetObject("Coin");
             CoinCtrl _coin = obj.GetComp<CoinCtrl>();
             _coin.transform.position = place;
             _coin.Init(coinNum, value, this);

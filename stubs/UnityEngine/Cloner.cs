@@ -123,7 +123,7 @@ namespace UnityEngine
                 bool stub = IsStubType(t);
                 foreach (FieldInfo f in t.GetFields(Flags))
                 {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType))
                         continue;
                     if (!stub && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
                         continue;

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BriefWindow : MonoBehaviour
+{
+    public void Hide()
+    {
+        SetState(false);
+    }
+
+    public void SetState(bool state)
+    {
+        gameObject.SetActive(state);
+    }
+}

@@ -1,0 +1,4 @@
+public enum CapturableType
+{
+    WATCH_TOWER
+}

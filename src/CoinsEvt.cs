@@ -1,0 +1,5 @@
+public enum CoinsEvt
+{
+    Spawn = 1,
+    Collect = 2
+}

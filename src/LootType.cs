@@ -1,0 +1,6 @@
+public enum LootType
+{
+    Gold,
+    Gems,
+    Card
+}

@@ -1,0 +1,4 @@
+public enum SpawnEvents : byte
+{
+    spawn = 1
+}

@@ -1,0 +1,8 @@
+// saved as int: keep the order
+public enum SyncState
+{
+    Local,
+    Network,
+    Synchronization,
+    Synchronized
+}

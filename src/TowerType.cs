@@ -1,0 +1,5 @@
+//names are the towers' unit keys
+public enum TowerType
+{
+    Druid
+}
