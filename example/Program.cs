@@ -1,6 +1,9 @@
 // The example: does the engine's part. It registers the scene builders, loads the scene named on the command
 // line, runs the player loop and feeds the player's timed actions.
-//   dotnet run --project example -- SCENE [--seconds N] [--seed N] [--do "T:ACTION ..."]
+//   dotnet run --project example -- SCENE [--seconds N] [--seed N]
+//     [--do "T:ACTION ..."] [--ai0 AI] [--ai1 AI] [--army0 KEYS] [--army1 KEYS]
+// --ai0/--ai1 set the AI of the player's side (none unless set) and of the enemy (general unless set): general, random
+// or none; --army0/--army1 a battle army: a tower key and up to five unit keys, comma separated.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,7 +30,7 @@ public static class Program
         Options opt = Options.Parse(args);
         if (opt == null)
         {
-            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--do \"T:ACTION ...\"]");
+            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--do \"T:ACTION ...\"] [--ai0|--ai1 general|random|none] [--army0|--army1 Tower,Weak,...]");
             return 2;
         }
         Scenes.RegisterAll();
@@ -36,6 +39,12 @@ public static class Program
             Console.WriteLine("Unknown scene '" + opt.scene + "'. Known scenes: " + string.Join(", ", Engine.SceneNames));
             return 1;
         }
+        BattleScene.ai0 = opt.ai[0];
+        BattleScene.ai1 = opt.ai[1];
+        if (opt.armies[0] != null)
+            BattleScene.army0 = opt.armies[0];
+        if (opt.armies[1] != null)
+            BattleScene.army1 = opt.armies[1];
         UnityEngine.Random.InitState(opt.seed);
         Engine.LoadScene(opt.scene);
         Run(opt);
@@ -51,6 +60,7 @@ public static class Program
         while (Time.unscaledTime < end - Engine.frameTime * 0.5f)
         {
             Engine.Step();
+            Actions.Frame();
             while (next < opt.actions.Count && opt.actions[next].time <= Time.unscaledTime + 1e-4f)
             {
                 TimedAction a = opt.actions[next++];
@@ -82,6 +92,8 @@ public static class Program
         public float seconds = 10f;
         public int seed;
         public List<TimedAction> actions = new List<TimedAction>();
+        public string[] ai = { null, "general" };
+        public string[][] armies = new string[2][];
 
         public static Options Parse(string[] args)
         {
@@ -97,6 +109,10 @@ public static class Program
                     o.seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
                 else if (args[i] == "--do" && i + 1 < args.Length)
                     o.AddActions(args[++i]);
+                else if ((args[i] == "--ai0" || args[i] == "--ai1") && i + 1 < args.Length && Array.IndexOf(new[] { "general", "random", "none" }, args[i + 1]) >= 0)
+                    o.ai[args[i][4] - '0'] = args[++i] == "none" ? null : args[i];
+                else if ((args[i] == "--army0" || args[i] == "--army1") && i + 1 < args.Length)
+                    o.armies[args[i][6] - '0'] = args[++i].Split(',');
                 else
                     return null;
             }

@@ -5,5 +5,6 @@ public static class Scenes
 {
     public static void RegisterAll()
     {
+        Engine.RegisterScene("battle", BattleScene.Build);
     }
 }

@@ -110,7 +110,7 @@ public class BaseAI : MonoBehaviour
     //scaled time: nothing happens while the game is paused
     protected virtual void Update()
     {
-        if (!behaviourEnabled)
+        if (!behaviourEnabled || BaseGameController.inst.gameOver.value)
             return;
 
         if (actAttentionTime > 0)

@@ -78,6 +78,11 @@ namespace UnityEngine
         static GameObject CloneObject(GameObject source, Dictionary<Object, Object> map, List<Component> created)
         {
             GameObject go = new GameObject(source.name);
+            if (source.transform.GetType() != typeof(Transform))
+            {
+                go.AddComponent(source.transform.GetType());
+                CopyFields(source.transform, go.transform, map);
+            }
             go.SetActiveRaw(source.activeSelf);
             go.layer = source.layer;
             go.tag = source.tag;

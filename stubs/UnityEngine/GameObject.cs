@@ -128,12 +128,34 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type))
+                return ReplaceTransform(type);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
             c.OnComponentAttached();
             Engine.ComponentAdded(c);
             return c;
+        }
+
+        // A RectTransform takes the place of the Transform, as in Unity.
+        Transform ReplaceTransform(Type type)
+        {
+            if (tr.GetType() == type)
+                return tr;
+            Transform t = (Transform)Activator.CreateInstance(type, true);
+            t.gameObject = this;
+            t.localPos = tr.localPos;
+            t.localRot = tr.localRot;
+            t.localScl = tr.localScl;
+            Transform p = tr.parentTr;
+            tr.SetParentRaw(null);
+            foreach (Transform child in tr.children.ToArray())
+                child.SetParentRaw(t);
+            t.SetParentRaw(p);
+            components[components.IndexOf(tr)] = t;
+            tr = t;
+            return t;
         }
 
         public void SendMessage(string methodName)

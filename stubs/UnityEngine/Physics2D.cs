@@ -185,7 +185,12 @@ namespace UnityEngine
             if (push.x * rb.velocity.x < 0f)
                 rb.velocity.x = 0f;
             if (push.y * rb.velocity.y < 0f)
+            {
+                // Friction of the default material (0.4): a body stopped on top loses sideways speed with the fall it stops.
+                if (push.y > 0f)
+                    rb.velocity.x = Mathf.MoveTowards(rb.velocity.x, 0f, -0.4f * rb.velocity.y);
                 rb.velocity.y = 0f;
+            }
         }
 
         // OnTriggerEnter2D to both objects when a trigger pair starts to overlap. As Unity (Box2D), a pair needs a
