@@ -1,6 +1,6 @@
 // The example: does the engine's part. It registers the scene builders, loads the scene named on the command
 // line, runs the player loop and feeds the player's timed actions.
-//   dotnet run --project example -- SCENE [--seconds N] [--seed N]
+//   dotnet run --project example -- SCENE [--seconds N] [--seed N] [--prefs PATH]
 //     [--do "T:ACTION ..."] [--ai0 AI] [--ai1 AI] [--army0 KEYS] [--army1 KEYS]
 // --ai0/--ai1 set the AI of the player's side (none unless set) and of the enemy (general unless set): general, random
 // or none; --army0/--army1 a battle army: a tower key and up to five unit keys, comma separated.
@@ -30,7 +30,7 @@ public static class Program
         Options opt = Options.Parse(args);
         if (opt == null)
         {
-            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--do \"T:ACTION ...\"] [--ai0|--ai1 general|random|none] [--army0|--army1 Tower,Weak,...]");
+            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--prefs PATH] [--do \"T:ACTION ...\"] [--ai0|--ai1 general|random|none] [--army0|--army1 Tower,Weak,...]");
             return 2;
         }
         Scenes.RegisterAll();
@@ -46,6 +46,8 @@ public static class Program
         if (opt.armies[1] != null)
             BattleScene.army1 = opt.armies[1];
         UnityEngine.Random.InitState(opt.seed);
+        if (opt.prefs != null)
+            PlayerPrefs.filePath = opt.prefs;
         Engine.LoadScene(opt.scene);
         Run(opt);
         Engine.Quit();
@@ -91,6 +93,7 @@ public static class Program
         public string scene;
         public float seconds = 10f;
         public int seed;
+        public string prefs;
         public List<TimedAction> actions = new List<TimedAction>();
         public string[] ai = { null, "general" };
         public string[][] armies = new string[2][];
@@ -107,6 +110,8 @@ public static class Program
                     o.seconds = float.Parse(args[++i], CultureInfo.InvariantCulture);
                 else if (args[i] == "--seed" && i + 1 < args.Length)
                     o.seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "--prefs" && i + 1 < args.Length)
+                    o.prefs = args[++i];
                 else if (args[i] == "--do" && i + 1 < args.Length)
                     o.AddActions(args[++i]);
                 else if ((args[i] == "--ai0" || args[i] == "--ai1") && i + 1 < args.Length && Array.IndexOf(new[] { "general", "random", "none" }, args[i + 1]) >= 0)

@@ -5,6 +5,7 @@ public static class Scenes
 {
     public static void RegisterAll()
     {
+        MenuScene.Register();
         Engine.RegisterScene("battle", BattleScene.Build);
     }
 }
