@@ -7,5 +7,6 @@ public static class Scenes
     {
         MenuScene.Register();
         Engine.RegisterScene("battle", BattleScene.Build);
+        LevelScenes1.Register();
     }
 }

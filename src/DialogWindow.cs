@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using TMPro;
 using UnityEngine;
 
@@ -34,7 +35,7 @@ public class DialogWindow : MonoBehaviour
         if (lineIndex < sequence.lines.Count)
         {
             sequence.ShowLine(lineIndex, speakerText, dialogText);
-            DialogLineShowed(seqIndex, lineIndex);
+            StartCoroutine(LineShowed(seqIndex, lineIndex));
         }
         else
         {
@@ -42,6 +43,13 @@ public class DialogWindow : MonoBehaviour
             gameObject.SetActive(false);
             DialogSequenceEnd(seqIndex);
         }
+    }
+
+    // the line is on screen from the next frame
+    IEnumerator LineShowed(int seq, int line)
+    {
+        yield return null;
+        DialogLineShowed(seq, line);
     }
 
     public bool IsShowed()
