@@ -8,5 +8,6 @@ public static class Scenes
         MenuScene.Register();
         Engine.RegisterScene("battle", BattleScene.Build);
         LevelScenes1.Register();
+        LevelScenes2.Register();
     }
 }

@@ -80,7 +80,7 @@ public class Lvl16Controller : BaseGameController
         gameResult = result;
         if (gameResult > 0)
         {
-            InGameUI.inst.dialogWindow.ShowDialog(parsedDialog.sequences[1], 1);
+            InGameUI.inst.dialogWindow.ShowDialog(parsedDialog.sequences[2], 2);
         } 
         else
         {
@@ -162,7 +162,7 @@ public class Lvl16Controller : BaseGameController
             case 0:
                 dialogueSeq = "Init";
                 break;
-            case 1:
+            case 2:
                 GameOverAfterDialogue(gameResult);
                 break;
         }

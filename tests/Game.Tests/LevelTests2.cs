@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class LevelTests2
+{
+    // The level scene, started, with the brief's "ready" clicked.
+    static Battle Start(Action scene)
+    {
+        Engine.Reset();
+        PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "LevelTests2.txt");
+        UnityEngine.Random.InitState(1);
+        Engine.Build(scene);
+        Engine.Step();
+        Battle b = BattleScene.current;
+        b.gc.ReadyToStart();
+        Engine.Step();
+        return b;
+    }
+
+    static UnitController Unit(Battle b, string key, float x)
+    {
+        UnitController u = b.gc.myTeam.spawner.InstSpawnLocal((UnitSettings)b.assets.sets[key]);
+        u.transform.position = new Vector3(x, 0f, u.transform.position.z);
+        u.lockMovements = true;
+        return u;
+    }
+
+    static int Result(Battle b)
+    {
+        return b.ui.winLose.gameObject.activeSelf ? b.ui.winLose.result : 0;
+    }
+
+    [Fact]
+    public void BoarLevelIsWonOnlyWhenTheTowerIsDownAndTheBoarKilled()
+    {
+        Battle b = Start(LevelScenes2.Lvl7);
+        b.dialogNext.onClick.Invoke();
+        BossBoarCtrl boar = ((Lvl7Controller)b.gc).bossBoar;
+        b.gc.enemyTeam.tower.Damage(10000f);
+        Engine.RunSeconds(2f);
+        Assert.True(boar.IsActive());
+        Assert.Equal(0, Result(b));
+
+        boar.Damage(10000f);
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(0, Result(b));
+        b.dialogNext.onClick.Invoke();
+        Assert.Equal(1, Result(b));
+    }
+
+    [Fact]
+    public void EscortLevelIsLostWhenTheWizardDies()
+    {
+        Battle b = Start(LevelScenes2.Lvl12);
+        b.dialogNext.onClick.Invoke();
+        Engine.RunSeconds(1f);
+        UnitController wizard = b.gc.myTeam.units.Find(u => u is Lvl12Wizard);
+        Assert.Equal(0, Result(b));
+        wizard.Damage(10000f);
+        Engine.Step();
+        Assert.Equal(-1, Result(b));
+    }
+
+    // The units walk onto the first items; then the orks' tower falls.
+    static int ItemsLevelResult(int items)
+    {
+        Battle b = Start(LevelScenes2.Lvl11);
+        Lvl11Controller gc = (Lvl11Controller)b.gc;
+        for (int i = 0; i < items; i++)
+            Unit(b, "Weak", gc.Collectables[i].transform.position.x);
+        Engine.RunSeconds(1f);
+        Assert.Equal(items + "/3", gc.collDisp.valueText.text);
+        b.gc.enemyTeam.tower.Damage(10000f);
+        Engine.Step();
+        if (b.ui.dialogWindow.IsShowed())
+            b.dialogNext.onClick.Invoke();
+        return Result(b);
+    }
+
+    [Fact]
+    public void ItemsLevelNeedsThreeItemsToWin()
+    {
+        Assert.Equal(-1, ItemsLevelResult(2));
+        Assert.Equal(1, ItemsLevelResult(3));
+    }
+
+    [Fact]
+    public void LavaBurnsOnlyTheUnitStandingInIt()
+    {
+        Battle b = Start(LevelScenes2.Lvl19);
+        UnitController inLava = Unit(b, "Weak", 3f), beside = Unit(b, "Weak", 6f);
+        Engine.RunSeconds(3.5f);
+        Assert.True(inLava.actHealth < inLava.settings.health);
+        Assert.Equal(beside.settings.health, beside.actHealth);
+    }
+}
