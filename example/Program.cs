@@ -1,9 +1,11 @@
 // The example: does the engine's part. It registers the scene builders, loads the scene named on the command
 // line, runs the player loop and feeds the player's timed actions.
-//   dotnet run --project example -- SCENE [--seconds N] [--seed N] [--prefs PATH]
+//   dotnet run --project example -- SCENE [--seconds N] [--seed N] [--prefs PATH] [--device ID] [--relay] [--port N]
 //     [--do "T:ACTION ..."] [--ai0 AI] [--ai1 AI] [--army0 KEYS] [--army1 KEYS]
 // --ai0/--ai1 set the AI of the player's side (none unless set) and of the enemy (general unless set): general, random
 // or none; --army0/--army1 a battle army: a tower key and up to five unit keys, comma separated.
+// --device sets this player's device id (3 characters or more: the game keys its saves with the first three),
+// --port the game server's port, --relay starts the server in this process.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,6 +16,8 @@ public static class Program
     // The actions and status lines of the scenes that add their own beside the battle's (Actions.Do, Actions.Status).
     public static readonly List<Func<string, string[], bool>> actionHandlers = new List<Func<string, string[], bool>>();
     public static System.Action sceneStatus;
+    // A player of a network game runs in wall time, as the other player does.
+    public static bool wallTime;
 
     static bool Do(string verb, string[] args)
     {
@@ -30,7 +34,7 @@ public static class Program
         Options opt = Options.Parse(args);
         if (opt == null)
         {
-            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--prefs PATH] [--do \"T:ACTION ...\"] [--ai0|--ai1 general|random|none] [--army0|--army1 Tower,Weak,...]");
+            Console.WriteLine("usage: SCENE [--seconds N] [--seed N] [--prefs PATH] [--device ID] [--relay] [--port N] [--do \"T:ACTION ...\"] [--ai0|--ai1 general|random|none] [--army0|--army1 Tower,Weak,...]");
             return 2;
         }
         Scenes.RegisterAll();
@@ -48,6 +52,12 @@ public static class Program
         UnityEngine.Random.InitState(opt.seed);
         if (opt.prefs != null)
             PlayerPrefs.filePath = opt.prefs;
+        if (opt.device != null)
+            SystemInfo.deviceUniqueIdentifier = opt.device;
+        if (opt.port > 0)
+            GameSparks.Core.GS.Port = opt.port;
+        if (opt.relay)
+            GameSparks.GSRelay.Start(GameSparks.Core.GS.Host, GameSparks.Core.GS.Port);
         Engine.LoadScene(opt.scene);
         Run(opt);
         Engine.Quit();
@@ -59,9 +69,13 @@ public static class Program
         int next = 0;
         float nextStatus = 1f;
         float end = opt.seconds;
+        System.Diagnostics.Stopwatch wall = System.Diagnostics.Stopwatch.StartNew();
         while (Time.unscaledTime < end - Engine.frameTime * 0.5f)
         {
             Engine.Step();
+            int ahead = (int)(Time.unscaledTime * 1000f - wall.ElapsedMilliseconds);
+            if (wallTime && ahead > 0)
+                System.Threading.Thread.Sleep(ahead);
             Actions.Frame();
             while (next < opt.actions.Count && opt.actions[next].time <= Time.unscaledTime + 1e-4f)
             {
@@ -94,6 +108,9 @@ public static class Program
         public float seconds = 10f;
         public int seed;
         public string prefs;
+        public string device;
+        public bool relay;
+        public int port;
         public List<TimedAction> actions = new List<TimedAction>();
         public string[] ai = { null, "general" };
         public string[][] armies = new string[2][];
@@ -112,6 +129,12 @@ public static class Program
                     o.seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
                 else if (args[i] == "--prefs" && i + 1 < args.Length)
                     o.prefs = args[++i];
+                else if (args[i] == "--device" && i + 1 < args.Length)
+                    o.device = args[++i];
+                else if (args[i] == "--relay")
+                    o.relay = true;
+                else if (args[i] == "--port" && i + 1 < args.Length)
+                    o.port = int.Parse(args[++i], CultureInfo.InvariantCulture);
                 else if (args[i] == "--do" && i + 1 < args.Length)
                     o.AddActions(args[++i]);
                 else if ((args[i] == "--ai0" || args[i] == "--ai1") && i + 1 < args.Length && Array.IndexOf(new[] { "general", "random", "none" }, args[i + 1]) >= 0)

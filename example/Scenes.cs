@@ -9,5 +9,6 @@ public static class Scenes
         Engine.RegisterScene("battle", BattleScene.Build);
         LevelScenes1.Register();
         LevelScenes2.Register();
+        NetworkScene.Register();
     }
 }
