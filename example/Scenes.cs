@@ -10,5 +10,6 @@ public static class Scenes
         LevelScenes1.Register();
         LevelScenes2.Register();
         NetworkScene.Register();
+        DevScenes.Register();
     }
 }
