@@ -125,16 +125,8 @@ public static class MenuScene
 
         GameObject tw = Go("MenuTower", u.transform.parent);
         MenuTowerCtrl t = tw.AddComponent<MenuTowerCtrl>();
-        SkeletonAnimation flag = Go("Flag", tw.transform, 0f, 4.2f).AddComponent<SkeletonAnimation>();
-        flag.skeletonDataAsset = Skel("MenuTowerFlag", Vector2.zero, new string[0], new[] { "flag", "flagColor" }, new string[0]);
-        GameObject cg = Go("Catapult", tw.transform, 0.3f, 4.6f);
-        Animator ca = cg.AddComponent<Animator>();
-        ca.runtimeAnimatorController = new RuntimeAnimatorController("Catapult", "Idle", Clip("Prepare", 0.5f, true, null),
-            Clip("Loaded", 1f, true, null), Clip("Atack", 0.6f, false, "LaunchShell"), Clip("Idle", 1f, true, null));
-        SkeletonAnimator cs = cg.AddComponent<SkeletonAnimator>();
-        cs.skeletonDataAsset = Skel("Catapult", new Vector2(0.4f, 0.4f), new[] { "payload" }, new string[0], new string[0]);
-        CatapultVisual cv = cg.AddComponent<CatapultVisual>();
-        Set(cv, "skeleton", cs, "animator", ca, "payloadBoneName", "payload");
+        SkeletonAnimation flag;
+        CatapultVisual cv = TowerArt(tw, "MenuTower", out flag);
         Set(t, "bodyColl", Box(tw, 2f, 4f, 0f, 2f, false), "catapultVisual", cv, "flagsPictures", a.flags, "flagSkeleton", flag,
             "colorSlot", new[] { "flagColor" }, "textureAttach", "flag");
         a.sets["Tower"].menuPrefab = tw;

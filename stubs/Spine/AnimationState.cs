@@ -28,11 +28,6 @@ namespace Spine
             return entry;
         }
 
-        public TrackEntry GetCurrent(int trackIndex)
-        {
-            return trackIndex < tracks.Count ? tracks[trackIndex] : null;
-        }
-
         public void Update(float delta)
         {
             for (int i = 0; i < tracks.Count; i++)

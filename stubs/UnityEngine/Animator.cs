@@ -50,8 +50,6 @@ namespace UnityEngine
 
         // What a run may print: the clip playing now and its time in seconds.
         public string currentClipName => clip != null ? clip.name : null;
-        public float currentClipTime => clipTime;
-
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));

@@ -29,12 +29,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= layerNames.Length) return "";
-            return layerNames[layer] ?? "";
-        }
-
         public static int GetMask(params string[] names)
         {
             int m = 0;

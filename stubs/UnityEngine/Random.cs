@@ -18,14 +18,5 @@ namespace UnityEngine
 
         // min..max-1; min when max <= min.
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double a = rng.NextDouble() * 2.0 * System.Math.PI, r = System.Math.Sqrt(value);
-                return new Vector2((float)(r * System.Math.Cos(a)), (float)(r * System.Math.Sin(a)));
-            }
-        }
     }
 }

@@ -25,11 +25,6 @@ namespace UnityEngine
             get { return inFixedStep ? fixedNow : now; }
         }
 
-        public static float fixedTime
-        {
-            get { return fixedNow; }
-        }
-
         public static float unscaledTime
         {
             get { return unscaledNow; }

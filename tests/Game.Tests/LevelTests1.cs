@@ -6,7 +6,7 @@ using Xunit;
 public class LevelTests1
 {
     // The level scene, started, with the brief's "ready" clicked.
-    static Battle Start(Action scene)
+    internal static Battle Start(Action scene)
     {
         Engine.Reset();
         PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "LevelTests1.txt");
@@ -147,22 +147,20 @@ public class LevelTests1
     }
 
     // The sequences each level shows, with the lines its handlers react to.
-    [Theory]
-    [InlineData("Dialogs/Lvl1", 4)]
-    [InlineData("Dialogs/Lvl2", 3)]
-    [InlineData("Dialogs/Lvl3", 5)]
-    [InlineData("Dialogs/Lvl4", 1)]
-    [InlineData("Dialogs/Lvl5", 2)]
-    [InlineData("Dialogs/Lvl6", 3)]
-    public void DialogFilesHoldTheSequencesTheLevelsShow(string file, int sequences)
+    [Fact]
+    public void DialogFilesHoldTheSequencesTheLevelsShow()
     {
-        DialogXMLParser dialog = DialogXMLParser.Load(file);
-        Assert.Equal(sequences, dialog.sequences.Count);
-        for (int i = 0; i < sequences; i++)
+        int[] sequences = { 4, 3, 5, 1, 2, 3 };
+        for (int lvl = 1; lvl <= 6; lvl++)
         {
-            Assert.Equal(i, dialog.sequences[i].index);
-            Assert.NotEmpty(dialog.sequences[i].lines);
-            Assert.NotEqual("", dialog.sequences[i].lines[0].speaker);
+            DialogXMLParser dialog = DialogXMLParser.Load("Dialogs/Lvl" + lvl);
+            Assert.Equal(sequences[lvl - 1], dialog.sequences.Count);
+            for (int i = 0; i < dialog.sequences.Count; i++)
+            {
+                Assert.Equal(i, dialog.sequences[i].index);
+                Assert.NotEmpty(dialog.sequences[i].lines);
+                Assert.NotEqual("", dialog.sequences[i].lines[0].speaker);
+            }
         }
     }
 }

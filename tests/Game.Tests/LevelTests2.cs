@@ -1,22 +1,12 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class LevelTests2
 {
-    // The level scene, started, with the brief's "ready" clicked.
     static Battle Start(Action scene)
     {
-        Engine.Reset();
-        PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "LevelTests2.txt");
-        UnityEngine.Random.InitState(1);
-        Engine.Build(scene);
-        Engine.Step();
-        Battle b = BattleScene.current;
-        b.gc.ReadyToStart();
-        Engine.Step();
-        return b;
+        return LevelTests1.Start(scene);
     }
 
     static UnitController Unit(Battle b, string key, float x)

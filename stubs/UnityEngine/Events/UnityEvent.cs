@@ -10,11 +10,6 @@ namespace UnityEngine.Events
             calls += call;
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            calls -= call;
-        }
-
         public void Invoke()
         {
             if (calls != null)

@@ -2,23 +2,11 @@
 // that the example registered under its name (Engine.RegisterScene).
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(string sceneName)
         {
             Engine.LoadScene(sceneName);
-        }
-
-        public static Scene GetActiveScene()
-        {
-            Scene s = new Scene();
-            s.name = Engine.activeScene;
-            return s;
         }
     }
 }
