@@ -31,11 +31,11 @@ namespace UnityEngine
             }
 
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            List<Component> created = new List<Component>();
-            GameObject clone = CloneObject(source, map, created);
+            List<Component> sources = new List<Component>(), created = new List<Component>();
+            GameObject clone = CloneObject(source, map, sources, created);
             clone.name = source.name + "(Clone)";
-            foreach (Component c in created)
-                CopyFields(FindSource(map, c), c, map);
+            for (int i = 0; i < created.Count; i++)
+                CopyFields(sources[i], created[i], map);
             foreach (Component c in created)
             {
                 c.OnComponentAttached();
@@ -67,15 +67,7 @@ namespace UnityEngine
             return comp != null ? (Object)map[comp] : clone;
         }
 
-        static Component FindSource(Dictionary<Object, Object> map, Component clone)
-        {
-            foreach (KeyValuePair<Object, Object> kv in map)
-                if (ReferenceEquals(kv.Value, clone))
-                    return (Component)kv.Key;
-            return null;
-        }
-
-        static GameObject CloneObject(GameObject source, Dictionary<Object, Object> map, List<Component> created)
+        static GameObject CloneObject(GameObject source, Dictionary<Object, Object> map, List<Component> sources, List<Component> created)
         {
             GameObject go = new GameObject(source.name);
             if (source.transform.GetType() != typeof(Transform))
@@ -103,10 +95,11 @@ namespace UnityEngine
                     ((Behaviour)copy).isEnabled = b.isEnabled;
                 go.components.Add(copy);
                 map[c] = copy;
+                sources.Add(c);
                 created.Add(copy);
             }
             foreach (Transform child in st.children)
-                CloneObject(child.gameObject, map, created).transform.SetParentRaw(t);
+                CloneObject(child.gameObject, map, sources, created).transform.SetParentRaw(t);
             return go;
         }
 
