@@ -2,11 +2,13 @@
 // kept across scenes with its default player set and the levels, the resources panel, the menu windows, a chest slot
 // with its countdown and window, the selected army's tower and unit, the snapping scroll list and the scene loader.
 // Actions, each the call its button makes: spend-gold N, add-cards KEY N, level-up KEY, add-res TYPE N, open-chest,
-// show-window NAME, play [SCENE] (the map's play button: the next level, or the scene named).
+// show-window NAME, play [SCENE] (the map's play button: the next level, or the scene named), select-army N (the army
+// window's choice), preview CALL (a tap on the shown army: jump, attack, damage, turn, color N, flag N, reinit).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using MyMenus;
 using Spine.Unity;
@@ -24,6 +26,7 @@ public static class MenuScene
     static MenuManager menu;
     static Chest chest;
     static MenuArmyPreview preview;
+    static MegaPool fxPool;
     static TestScrollSnap scroll;
 
     public static void Register()
@@ -59,11 +62,13 @@ public static class MenuScene
         res.panel = Go("Panel", res.transform);
         res.resTexts = new TMP_Text[] { Txt(res.panel.transform, "Gold"), Txt(res.panel.transform, "Gems") };
 
-        menu = Go("Menu", null).AddComponent<MenuManager>();
+        // the test script opens the first window; the manager then opens the one the scene was loaded for
+        GameObject menuGo = Go("Menu", null);
+        MenuTest test = menuGo.AddComponent<MenuTest>();
+        menu = menuGo.AddComponent<MenuManager>();
         string[] names = { "Main", "Map", "Army", "Shop" };
         foreach (string n in names)
             menu.windows.Add(Go(n, menu.transform));
-        MenuTest test = menu.gameObject.AddComponent<MenuTest>();
         Set(test, "menusNames", names, "manager", menu);
         menu.StartCoroutine(PrintWhenLoaded());
 
@@ -82,6 +87,9 @@ public static class MenuScene
         Go("Chests", null).AddComponent<MenuChests>().chests = new[] { chest };
 
         Box(Go("Ground", null), 12f, 1f, 0f, -0.5f, false).gameObject.layer = Ground;
+        fxPool = Go("Pool", null).AddComponent<MegaPool>();
+        fxPool.poolSet = a.pool;
+        menu.StartCoroutine(WatchPreview());
         preview = Go("ArmyPreview", null).AddComponent<MenuArmyPreview>();
         Set(preview, "allArmy", allArmy, "playerColors", a.colors, "towerPlace", Go("TowerPlace", preview.transform, -3f).transform,
             "unitPlace", Go("UnitPlace", preview.transform, 0f, 0.5f).transform);
@@ -115,21 +123,26 @@ public static class MenuScene
         return army;
     }
 
-    // The menu versions of the tower and of the soldier: the same placeholder art with the menu scripts.
+    // The menu versions of every unit and tower: the same placeholder art with the menu scripts.
     static void MenuPrefabs(Assets a)
     {
-        MenuUnitCtrl u = (MenuUnitCtrl)a.Unit("Menu", "MenuSoldier", typeof(SoldierUnitSettings), typeof(MenuUnitCtrl), typeof(SoldierUnitAnim),
-            0.6f, 1f, "Atack:HitSound,Hit|Atack2:HitSound,Hit", "StartParticlesSystem,DeathStart", null, null, null);
-        u.groundSensor.SetMask(Mask(Ground));
-        a.sets["Soldier"].menuPrefab = u.gameObject;
-
-        GameObject tw = Go("MenuTower", u.transform.parent);
-        MenuTowerCtrl t = tw.AddComponent<MenuTowerCtrl>();
-        SkeletonAnimation flag;
-        CatapultVisual cv = TowerArt(tw, "MenuTower", out flag);
-        Set(t, "bodyColl", Box(tw, 2f, 4f, 0f, 2f, false), "catapultVisual", cv, "flagsPictures", a.flags, "flagSkeleton", flag,
-            "colorSlot", new[] { "flagColor" }, "textureAttach", "flag");
-        a.sets["Tower"].menuPrefab = tw;
+        foreach (KeyValuePair<string, Func<UnitController>> m in a.menuUnits)
+        {
+            UnitController u = m.Value();
+            if (u.groundSensor != null)
+                u.groundSensor.SetMask(Mask(Ground));
+            a.sets[m.Key].menuPrefab = u.gameObject;
+        }
+        foreach (GameObject battleTower in a.towers)
+        {
+            GameObject tw = Go("Menu" + battleTower.name, battleTower.transform.parent);
+            MenuTowerCtrl t = tw.AddComponent<MenuTowerCtrl>();
+            SkeletonAnimation flag;
+            CatapultVisual cv = TowerArt(tw, tw.name, out flag);
+            Set(t, "bodyColl", Box(tw, 2f, 4f, 0f, 2f, false), "catapultVisual", cv, "flagsPictures", a.flags, "flagSkeleton", flag,
+                "colorSlot", new[] { "flagColor" }, "textureAttach", "flag");
+            a.sets[battleTower.name].menuPrefab = tw;
+        }
     }
 
     // The card levels of every unit: level i needs cards[i] cards and the previous level's price in gold.
@@ -145,6 +158,8 @@ public static class MenuScene
                 {
                     lvl[i] = i == 0 ? unit.lvl[0] : UnityEngine.Object.Instantiate(unit.lvl[0]);
                     lvl[i].name = unit.lvl[0].unitKey + "_" + i;
+                    // a clone of level 0 comes with its link to level 1: the top level has none
+                    lvl[i].next = null;
                     lvl[i].level = i;
                     lvl[i].cardsNeeded = cards[i];
                     lvl[i].cardPrice = new Price { type = MyResources.ResourceType.Gold, value = 50 * (i + 1) };
@@ -200,6 +215,29 @@ public static class MenuScene
     {
         yield return null;
         PrintProfile();
+    }
+
+    // Each frame: the preview unit's clip when it changes, and the effects that start.
+    static IEnumerator WatchPreview()
+    {
+        string clip = null;
+        HashSet<PartFxPlayer> playing = new HashSet<PartFxPlayer>();
+        while (true)
+        {
+            yield return null;
+            string now = preview.unit != null ? preview.unit.unitAnim.animator.currentClipName : null;
+            if (now != clip && now != null)
+                Console.WriteLine(string.Format(ci, "[{0,7:0.00}s] preview {1}: clip {2}", Time.unscaledTime, preview.unit.name, now));
+            clip = now;
+            foreach (PartFxPlayer fx in fxPool.GetComponentsInChildren<PartFxPlayer>(true))
+            {
+                if (fx.gameObject.activeSelf && playing.Add(fx))
+                    Console.WriteLine(string.Format(ci, "[{0,7:0.00}s] effect {1} at ({2:0.0}, {3:0.0})", Time.unscaledTime, fx.name.Replace("(Clone)", ""),
+                        fx.transform.position.x, fx.transform.position.y));
+                else if (!fx.gameObject.activeSelf)
+                    playing.Remove(fx);
+            }
+        }
     }
 
     static void Status()
@@ -258,12 +296,61 @@ public static class MenuScene
             case "show-window":
                 menu.ShowWindow(args[0]);
                 return true;
+            case "select-army":
+                // the army window's choice: the selected army is saved and the menu shows it when it opens again
+                p.playerData.selectedArmy = int.Parse(args[0], ci);
+                p.SavePlayerInst();
+                SceneLoader.inst.LoadScene("menu", string.Empty);
+                return true;
+            case "preview":
+                Preview(args);
+                return true;
             case "play":
                 string scene = args.Length > 0 ? args[0] : p.localLevels.seasons[p.GetNextSeason()].lvls[p.GetNextLvl()].sceneName;
                 SceneLoader.inst.LoadScene(scene, string.Empty);
                 return true;
         }
         return false;
+    }
+
+    // A tap on the shown army: the call the menu's UI makes on the preview's unit or tower.
+    static void Preview(string[] args)
+    {
+        MenuUnitCtrl u = preview.unit;
+        MenuTowerCtrl t = preview.tower;
+        switch (args[0])
+        {
+            case "jump":
+                u.Jump(1f);
+                break;
+            case "attack":
+                // Atack is protected: the menu's own script calls it; the unit's hit lands on itself
+                typeof(MenuUnitCtrl).GetMethod("Atack", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(IDamagable), typeof(float) }, null)
+                    .Invoke(u, new object[] { u, 5f });
+                break;
+            case "damage":
+                u.Damage(5f);
+                break;
+            case "turn":
+                u.SetOrientation(!u.direction);
+                t.SetOrientation(u.direction);
+                break;
+            case "color":
+                Color color = preview.playerColors.GetColor(int.Parse(args[1], ci));
+                u.SetColor(color);
+                t.SetColor(color);
+                break;
+            case "flag":
+                t.SetFlag(int.Parse(args[1], ci));
+                break;
+            case "reinit":
+                u.ReInit();
+                break;
+        }
+        Spine.Slot body = u.unitAnim.skeleton.skeleton.FindSlot("body"), flag = t.flagSkeleton.skeleton.FindSlot("flagColor");
+        Console.WriteLine(string.Format(ci, "  unit {0} facing {1}, colour {2:0.0}/{3:0.0}/{4:0.0} | tower facing {5}, flag {6} colour {7:0.0}/{8:0.0}/{9:0.0}",
+            u.name, u.transform.localScale.x, body.r, body.g, body.b, t.transform.localScale.x, t.flagSkeleton.skeleton.FindSlot("flag").attachment,
+            flag.r, flag.g, flag.b));
     }
 
     // The unit's card as the collection window holds it: the owned unit, or the locked one.

@@ -7,6 +7,13 @@ namespace MyMenus
     {
         public List<GameObject> windows = new List<GameObject>();
 
+        void Start()
+        {
+            // a game that sends the player back to the map loads the menu with "ToMap"
+            if (SceneLoader.inst.loadParam == "ToMap")
+                ShowWindow("Map");
+        }
+
         public void ShowWindow(string windowName)
         {
             bool found = false;

@@ -78,4 +78,22 @@ public class ProfileTests
         Assert.Equal(1, player.GetUnit("Archer").lvl);
         Assert.Equal(5, player.gameSaveData.res[0]);
     }
+
+    // The menu's card levels end at the top one: an archer with cards and gold to spare levels up to it, no further.
+    [Fact]
+    public void LevelUpStopsAtTheTopCardLevel()
+    {
+        Engine.Reset();
+        PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "ProfileTests.txt");
+        PlayerPrefs.DeleteAll();
+        Engine.Build(MenuScene.Build);
+        Engine.Step();
+        MyResources.inst.AddResource(MyResources.ResourceType.Gold, 10000);
+        AllArmySettings all = AllArmySettings.inst;
+        all.GetUnitDataBySerData(MyLocalPlayer.inst.GetUnit("Archer")).AddCards(100);
+        for (int i = 0; i < 10 && all.GetUnitDataBySerData(MyLocalPlayer.inst.GetUnit("Archer")).LevelUp(); i++)
+        {
+        }
+        Assert.Equal(all.GetMaxLvl("Archer"), MyLocalPlayer.inst.GetUnit("Archer").lvl);
+    }
 }
