@@ -2,7 +2,8 @@
 // OnPointerClick, a touch or drag is a PointerEventData handed to the handler under the pointer.
 //   ready, pause, resume, restart, quit, next: the buttons; spawn SLOT: the spawner slot's button (0 to 4);
 //   tap X Y: a touch on the field at the world point (X, Y); drag DX: a drag on the field of DX screen pixels;
-//   catapult DX DY: a drag on the player's catapult launcher by (DX, DY) screen pixels, then the release.
+//   catapult DX DY: a drag on the player's catapult launcher by (DX, DY) screen pixels, held for 1.5 s, then the
+//   release.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -14,6 +15,9 @@ public static class Actions
 {
     static readonly CultureInfo ci = CultureInfo.InvariantCulture;
     static bool resultShown;
+    // The catapult drag waiting for its release, and when.
+    static System.Action release;
+    static float releaseAt;
     static readonly HashSet<Transform> blasts = new HashSet<Transform>();
     static readonly Dictionary<Component, float> health = new Dictionary<Component, float>();
     static readonly string[] verbs = { "ready", "pause", "resume", "restart", "quit", "next", "spawn", "tap", "drag", "catapult" };
@@ -104,7 +108,8 @@ public static class Actions
         b.field.OnEndDrag(e);
     }
 
-    // A drag on the player's catapult launcher by (dx, dy) screen pixels, then the release.
+    // A drag on the player's catapult launcher by (dx, dy) screen pixels, held for 1.5 s (the camera widens for the
+    // aim), then the release.
     static void Catapult(Battle b, float dx, float dy)
     {
         CatapultLauncher l = b.gc.myTeam.tower.GetComponentInChildren<CatapultLauncher>(true);
@@ -116,14 +121,28 @@ public static class Actions
         Vector2 from = b.field.eventCamera.WorldToScreenPoint(l.transform.position), to = from + new Vector2(dx, dy);
         l.OnInitializePotentialDrag(Pointer(b, from));
         l.OnDrag(Pointer(b, to));
-        l.OnEndDrag(Pointer(b, to));
-        Print(l.catapult.launching ? "  catapult launched" : "  catapult did not launch (payload " + (l.catapult.payload != null ? "loaded)" : "not loaded)"));
+        releaseAt = Time.unscaledTime + 1.5f;
+        release = () =>
+        {
+            // a launcher gone with its scene gets no release
+            if (l == null)
+                return;
+            l.OnEndDrag(Pointer(b, to));
+            Print(string.Format(ci, "[{0,7:0.00}s] catapult released: ", Time.unscaledTime) + (l.catapult.launching ? "launched"
+                : "did not launch (payload " + (l.catapult.payload != null ? "loaded)" : "not loaded)")));
+        };
     }
 
     // Each frame: blasts as they happen and the win/lose panel when it shows.
     public static void Frame()
     {
         Battle b = BattleScene.current;
+        if (release != null && Time.unscaledTime >= releaseAt - 1e-4f)
+        {
+            System.Action r = release;
+            release = null;
+            r();
+        }
         if (b == null || b.pool == null)
             return;
         Transform holder = b.pool.transform.Find("Explosion_holder");
@@ -172,10 +191,11 @@ public static class Actions
         Team me = b.gc.myTeam, ai = b.gc.enemyTeam;
         Catapult cat = me.tower.catapult;
         Vector3 cam = Camera.main.transform.position;
-        Print(string.Format(ci, "[{0,7:0.00}s] t={1:0.0} x{19:0.#} energy {2:0}/{3:0} | you {4}| enemy {5}| towers {6:0}/{7:0} {8:0}/{9:0} | coins {10}:{11} (spawned {12}, at towers {16}:{17}) | shots {18} | catapult {13} | cam {14:0.0},{15:0.0}",
+        Print(string.Format(ci, "[{0,7:0.00}s] t={1:0.0} x{19:0.#} energy {2:0}/{3:0} | you {4}| enemy {5}| towers {6:0}/{7:0} {8:0}/{9:0} | coins {10}:{11} (spawned {12}, at towers {16}:{17}) | shots {18} | catapult {13} | cam {14:0.0},{15:0.0} size {20:0.00}",
             Time.unscaledTime, Time.time, me.energy, me.actMaxEnergy, Units(me), Units(ai), me.tower.actHealth, me.tower.settings.health,
             ai.tower.actHealth, ai.tower.settings.health, me.collectedCoinsValue, ai.collectedCoinsValue, b.coins[0].spawnNum + b.coins[1].spawnNum,
-            cat.launching ? "firing" : cat.actCooldown > 0 ? cat.actCooldown.ToString("0.0", ci) + "s" : cat.payload != null ? "loaded" : "empty", cam.x, cam.y, Sign(me), Sign(ai), Shots(b), Time.timeScale));
+            cat.launching ? "firing" : cat.actCooldown > 0 ? cat.actCooldown.ToString("0.0", ci) + "s" : cat.payload != null ? "loaded" : "empty", cam.x, cam.y, Sign(me), Sign(ai), Shots(b), Time.timeScale,
+            Camera.main.orthographicSize));
     }
 
     // Projectiles and spells in flight.

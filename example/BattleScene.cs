@@ -142,6 +142,7 @@ public static class BattleScene
         WinLoseWindow wl = Go("WinLose", root).AddComponent<WinLoseWindow>();
         b.next = Btn(Go("Next", wl.transform), gc.NextLevel);
         Set(wl, "winPanel", Go("Win", wl.transform), "losePanel", Go("Lose", wl.transform), "coinsText", Txt(wl.transform, "Coins"), "nextLvlBut", b.next);
+        wl.gameObject.SetActive(false);
         DialogWindow dw = Go("Dialog", root).AddComponent<DialogWindow>();
         Set(dw, "speakerText", Txt(dw.transform, "Speaker"), "dialogText", Txt(dw.transform, "Text"));
         b.dialogNext = Btn(Go("Next", dw.transform), dw.ShowDialogNext);

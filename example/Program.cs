@@ -81,8 +81,16 @@ public static class Program
             {
                 TimedAction a = opt.actions[next++];
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[{0:0.00}s] > {1}", Time.unscaledTime, a.text));
-                if (!Do(a.verb, a.args))
-                    Console.WriteLine("  unknown action: " + a.verb);
+                try
+                {
+                    if (!Do(a.verb, a.args))
+                        Console.WriteLine("  unknown action: " + a.verb);
+                }
+                catch (Exception e)
+                {
+                    // as in Unity, an exception in a button's handler is logged and the game goes on
+                    Debug.LogException(e);
+                }
             }
             if (Time.unscaledTime >= nextStatus - 1e-4f)
             {

@@ -51,9 +51,24 @@ namespace UnityEngine
         // What a run may print: the clip playing now and its time in seconds.
         public string currentClipName => clip != null ? clip.name : null;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-        public void SetBool(int id, bool value) => bools[id] = value;
+        public void SetBool(int id, bool value)
+        {
+            // a Trigger parameter set as a bool is set or reset as the trigger, as in Unity
+            if (controller != null && controller.IsTrigger(id))
+            {
+                if (value)
+                    triggers.Add(id);
+                else
+                    triggers.Remove(id);
+            }
+            else
+            {
+                bools[id] = value;
+            }
+        }
+
         public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
+        public bool GetBool(int id) => triggers.Contains(id) || (bools.TryGetValue(id, out bool v) && v);
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => floats[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
@@ -126,31 +141,27 @@ namespace UnityEngine
             generation++;
         }
 
-        // The rule: a set trigger with a clip of its name, else the first listed clip whose bool is true,
-        // else an unfinished clip started by Play or a trigger, else the default clip.
+        // The rule, by the order of the clips: the first clip whose trigger is set or whose bool is true is wanted; a
+        // clip started by Play or a trigger plays to its end unless a clip listed before it is wanted (a trigger then
+        // waits); a wanted trigger starts its clip again and is used up; with nothing wanted the default clip plays.
         void Step(float dt)
         {
             if (controller == null)
                 return;
-            AnimationClip next = null;
-            foreach (AnimationClip c in controller.animationClips)
-                if (triggers.Remove(StringToHash(c.name)))
-                {
-                    Begin(c, 0f, true);
-                    next = c;
-                    break;
-                }
-            if (next == null)
-                foreach (AnimationClip c in controller.animationClips)
-                    if (GetBool(c.name))
-                    {
-                        next = c;
-                        break;
-                    }
-            if (next == null && !(clip != null && oneShot && (clip.isLooping || clipTime < clip.length)))
-                next = controller.Find(controller.defaultClip);
-            if (next != null && next != clip)
-                Begin(next, 0f, false);
+            AnimationClip[] clips = controller.animationClips;
+            int wanted = -1;
+            for (int i = 0; i < clips.Length && wanted < 0; i++)
+                if (GetBool(clips[i].name))
+                    wanted = i;
+            bool running = clip != null && oneShot && (clip.isLooping || clipTime < clip.length);
+            if (running && wanted > Array.IndexOf(clips, clip))
+                wanted = -1;
+            if (wanted >= 0 && triggers.Remove(StringToHash(clips[wanted].name)))
+                Begin(clips[wanted], 0f, true);
+            else if (wanted >= 0 && clips[wanted] != clip)
+                Begin(clips[wanted], 0f, false);
+            else if (wanted < 0 && !running && clip != controller.Find(controller.defaultClip))
+                Begin(controller.Find(controller.defaultClip), 0f, false);
             if (clip != null)
                 Advance(dt);
         }
