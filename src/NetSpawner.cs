@@ -22,9 +22,13 @@ public class NetSpawner : MonoBehaviour
             SparksNet.rt.AddSpawner(this);
     }
 
-    // registers under a new id "<keyPrefix>_<n>"
+    // registers under a new id "<keyPrefix>_<n>"; a spawned object's id carries the player's peer id
+    // ("<keyPrefix>_<peer>_<n>"), so that objects both players spawn at once differ; the default spawner's objects are
+    // the scene's, under the same id on every peer
     public NetObject RegisterObj(GameObject obj, string keyPrefix)
     {
+        if (this != SparksNet.rt.defaultSpawner)
+            keyPrefix += "_" + SparksNet.rt.sessionInfo.myPlayer.peerId;
         string netId = keyPrefix + "_" + counter++;
         while (objects.ContainsKey(netId))
             netId = keyPrefix + "_" + counter++;

@@ -4,5 +4,5 @@ public enum UnitType
     Warrior = 1,
     Dragon = 6,
     HumanMagic = 7,
-    OrkGiant = 8
+    OrkGiant = 5
 }

@@ -1,8 +1,8 @@
 // A network battle between two example processes (the engine's state is global, so each player needs its own
 // process): A starts the relay and plays the humans, B the orks. Both find a match and get ready; A lowers the orks'
-// tower health (a settings change), spawns a test object and sends it a text and a colour; each spawns a unit; A's
-// catapult shot (tried again in case the catapult was still loading) brings the orks' tower down; both vote to
-// restart, then A leaves.
+// tower health (a settings change); both spawn a test object at the same moment and each sends its own a text and a
+// colour; each spawns a unit; A's catapult shot (tried again in case the catapult was still loading) brings the orks'
+// tower down; both vote to restart, then A leaves.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -26,11 +26,11 @@ public class NetworkTests : IClassFixture<NetworkTests.Match>
             string dir = Path.Combine(Path.GetTempPath(), "NetworkTests-" + Guid.NewGuid());
             Directory.CreateDirectory(dir);
             Process pa = Start("--relay --port " + port + " --device player-a --prefs " + Path.Combine(dir, "a.prefs") + " --do \"3:find-match 5:ready "
-                + "6:setting OrkTower health 5 7:test-spawn 8:test-text TestObj_0 hello 1 0 0 9:spawn 0 18:catapult -450 -450 21:catapult -450 -450 25:restart 28:quit\"");
+                + "6:setting OrkTower health 5 7:test-spawn 8:test-text TestObj_1_0 hello 1 0 0 9:spawn 0 18:catapult -450 -450 21:catapult -450 -450 25:restart 28:quit\"");
             string first = pa.StandardOutput.ReadLine();
             Assert.StartsWith("relay: listening", first);
             Process pb = Start("--port " + port + " --device player-b --prefs " + Path.Combine(dir, "b.prefs")
-                + " --army0 OrkTower,OrkWeak,OrkSoldier --do \"3:find-match 5:ready 9:spawn 0 25:restart\"");
+                + " --army0 OrkTower,OrkWeak,OrkSoldier --do \"3:find-match 5:ready 7:test-spawn 9:spawn 0 10:test-text TestObj_2_0 bye 0 0 1 25:restart\"");
             System.Threading.Tasks.Task<string> outA = pa.StandardOutput.ReadToEndAsync(), outB = pb.StandardOutput.ReadToEndAsync();
             Assert.True(pa.WaitForExit(120000) && pb.WaitForExit(120000), "the players did not finish");
             a = first + "\n" + outA.Result;
@@ -57,10 +57,13 @@ public class NetworkTests : IClassFixture<NetworkTests.Match>
     [Fact]
     public void NetObjectEventReachesTheSameObjectOnTheOtherPeer()
     {
-        // the spawn event makes the test object on B; its text event gives it the text and colour that A sent
-        string shown = "test TestObj_0 \"hello\" RGBA(1.000, 0.000, 0.000, 1.000)";
-        Assert.Contains(shown, match.a);
-        Assert.Contains(shown, match.b);
+        // each spawn event makes the test object on the other side under its own id; its text event gives it the text
+        // and colour that its player sent
+        foreach (string shown in new[] { "test TestObj_1_0 \"hello\" RGBA(1.000, 0.000, 0.000, 1.000)", "test TestObj_2_0 \"bye\" RGBA(0.000, 0.000, 1.000, 1.000)" })
+        {
+            Assert.Contains(shown, match.a);
+            Assert.Contains(shown, match.b);
+        }
     }
 
     [Fact]
