@@ -44,6 +44,7 @@ public class CoinsCollector : MonoBehaviour
     public void StartSpawner()
     {
         Deinit();
+        spawnNum = 0;
         if (coinSpawner != null)
         { 
             StopCoroutine(coinSpawner);
