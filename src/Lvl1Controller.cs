@@ -80,7 +80,7 @@ public class Lvl1Controller : BaseGameController
             teams[a].Disable();
         }
 
-        if (result != 0)
+        if (result > 0)
         {
             if (gameOverDalayCoroutine != null)
             {

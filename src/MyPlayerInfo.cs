@@ -12,7 +12,7 @@ public class MyPlayerInfo : PlayerInfo
     public ChestInfo[] chests = { new ChestInfo(), new ChestInfo(), new ChestInfo(), new ChestInfo() };
 
     // seconds to open, by chest type
-    public static readonly long[] openTimes = { 3 * 3600, 8 * 3600, 12 * 3600 };
+    public static long[] openTimes = { 3 * 3600, 8 * 3600, 12 * 3600 };
 
     public void AddChest(int chestType)
     {

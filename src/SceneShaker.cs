@@ -4,7 +4,7 @@ using UnityEngine;
 // Shakes the noised objects near a blow, longer the stronger and closer it is
 public static class SceneShaker
 {
-    public static readonly List<PerlinNoisedObj> shakables = new List<PerlinNoisedObj>();
+    public static List<PerlinNoisedObj> shakables = new List<PerlinNoisedObj>();
 
     public static void Shake(Vector2 pos, float force = 1f)
     {

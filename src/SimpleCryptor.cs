@@ -1,47 +1,31 @@
-using System;
-using System.IO;
 using System.Text;
 
-// XOR with a key stream seeded by the key; a 4-byte check sum of the plain data follows the data.
+// XOR with a key stream seeded by the key: the same call encodes and decodes.
 public static class SimpleCryptor
 {
     public static byte[] Encode(byte[] data, string key)
     {
-        byte[] result = new byte[data.Length + 4];
-        uint sum = Crypt(data, result, data.Length, key, true);
-        BitConverter.GetBytes(sum).CopyTo(result, data.Length);
-        return result;
+        return Crypt(data, key);
     }
 
     public static byte[] Decode(byte[] data, string key)
     {
-        if (data.Length < 4)
-        {
-            throw new InvalidDataException("Data too short");
-        }
-        byte[] result = new byte[data.Length - 4];
-        uint sum = Crypt(data, result, result.Length, key, false);
-        if (BitConverter.ToUInt32(data, result.Length) != sum)
-        {
-            throw new InvalidDataException("Damaged data or wrong key");
-        }
-        return result;
+        return Crypt(data, key);
     }
 
-    static uint Crypt(byte[] src, byte[] dst, int length, string key, bool encode)
+    static byte[] Crypt(byte[] src, string key)
     {
         uint state = 2166136261;
         foreach (byte b in Encoding.UTF8.GetBytes(key))
         {
             state = (state ^ b) * 16777619;
         }
-        uint sum = state;
-        for (int i = 0; i < length; i++)
+        byte[] dst = new byte[src.Length];
+        for (int i = 0; i < src.Length; i++)
         {
             state = state * 1103515245 + 12345;
             dst[i] = (byte)(src[i] ^ (state >> 16));
-            sum = (sum ^ (encode ? src[i] : dst[i])) * 16777619;
         }
-        return sum;
+        return dst;
     }
 }

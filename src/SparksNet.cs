@@ -17,7 +17,6 @@ public class SparksNet : MonoBehaviour
     [Header("Match")]
     public string matchShortCode = "duel";
     public GameInfo netBattle;
-    public int ratingStep = 25;
 
     [Space(5)]
     public MyPlayerInfo myPlayer = new MyPlayerInfo();
@@ -176,12 +175,6 @@ public class SparksNet : MonoBehaviour
         SavePlayer(new LogEventRequest()
             .SetEventAttribute("selArmy", data.selectedArmy)
             .SetEventAttribute("armies", Convert.ToBase64String(MessagePackSerializer.Serialize(data.armies))), cb);
-    }
-
-    public void SaveGameResult(int result)
-    {
-        myPlayer.globalRating = Mathf.Max(0, myPlayer.globalRating + result * ratingStep);
-        SavePlayer(new LogEventRequest().SetEventAttribute("rating", myPlayer.globalRating), null);
     }
 
     // the chests go up with every change of the profile

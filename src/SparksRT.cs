@@ -30,11 +30,11 @@ public class SparksRT : MonoBehaviour
         [Key("3")] public byte[] data;
     }
 
-    const int OP_EVENT = 1;
-    const int OP_UPDATE = 2;
-    const int OP_READY = 3;
-    const int OP_RESTART = 4;
-    const int OP_RESULT = 5;
+    const int opEvent = 1;
+    const int opUpdate = 2;
+    const int opReady = 3;
+    const int opRestart = 4;
+    const int opResult = 5;
 
     public RTSessionInfo sessionInfo;
     public NetSpawner defaultSpawner;
@@ -96,7 +96,7 @@ public class SparksRT : MonoBehaviour
     public void SendEvent(NetObject obj, int evtIndex, byte[] data, bool reliable)
     {
         EventClass evt = new EventClass { spawnerKey = obj.spawnerKey, netId = obj.id, evtIndex = evtIndex, data = data };
-        Send(OP_EVENT, MessagePackSerializer.Serialize(evt), reliable);
+        Send(opEvent, MessagePackSerializer.Serialize(evt), reliable);
     }
 
     void Send(int opCode, byte[] data, bool reliable)
@@ -118,14 +118,14 @@ public class SparksRT : MonoBehaviour
                 spawner.CollectUpdates(updater.updates);
         }
         if (updater.updates.Count > 0)
-            Send(OP_UPDATE, MessagePackSerializer.Serialize(updater), false);
+            Send(opUpdate, MessagePackSerializer.Serialize(updater), false);
     }
 
     void OnPacket(RTPacket packet)
     {
         switch (packet.OpCode)
         {
-            case OP_EVENT:
+            case opEvent:
                 {
                     EventClass evt = MessagePackSerializer.Deserialize<EventClass>(packet.Payload);
                     NetObject obj = FindRtObject(evt.spawnerKey, evt.netId, packet.Sender);
@@ -133,7 +133,7 @@ public class SparksRT : MonoBehaviour
                         obj.ReceiveEvent(evt.evtIndex, evt.data, packet.Sender);
                 }
                 break;
-            case OP_UPDATE:
+            case opUpdate:
                 {
                     UpdaterClass updater = MessagePackSerializer.Deserialize<UpdaterClass>(packet.Payload);
                     foreach (AutoUpdateClass upd in updater.updates)
@@ -144,13 +144,13 @@ public class SparksRT : MonoBehaviour
                     }
                 }
                 break;
-            case OP_READY:
+            case opReady:
                 MarkReady(packet.Sender);
                 break;
-            case OP_RESTART:
+            case opRestart:
                 MarkRestart(packet.Sender);
                 break;
-            case OP_RESULT:
+            case opResult:
                 ApplyResult(MessagePackSerializer.Deserialize<int[]>(packet.Payload));
                 break;
         }
@@ -178,7 +178,7 @@ public class SparksRT : MonoBehaviour
 
     public void PlayerReady()
     {
-        Send(OP_READY, new byte[0], true);
+        Send(opReady, new byte[0], true);
         MarkReady(MyPeer());
     }
 
@@ -190,7 +190,7 @@ public class SparksRT : MonoBehaviour
 
     public void VoteToRestart()
     {
-        Send(OP_RESTART, new byte[0], true);
+        Send(opRestart, new byte[0], true);
         MarkRestart(MyPeer());
     }
 
@@ -210,7 +210,7 @@ public class SparksRT : MonoBehaviour
         for (int i = 0; i < results.Length; i++)
             winResults[i] = results[i].winResult;
         if (!gameCompleted)
-            Send(OP_RESULT, MessagePackSerializer.Serialize(winResults), true);
+            Send(opResult, MessagePackSerializer.Serialize(winResults), true);
         ApplyResult(winResults);
     }
 
@@ -221,7 +221,6 @@ public class SparksRT : MonoBehaviour
         gameCompleted = true;
         int result = winResults[MyTeamNum()];
         BaseGameController.inst.GameOver(result);
-        SparksNet.inst.SaveGameResult(result);
     }
 
     public void CloseRTSession()

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class SplineCurve
 {
-    const int SEGMENTS = 32;
+    const int segments = 32;
 
     Vector2[] points = new Vector2[4];
     //arc length from the start to each sample point
-    float[] lengths = new float[SEGMENTS + 1];
+    float[] lengths = new float[segments + 1];
 
     //cubic bezier: start, two handles, end
     public void SetControlPoints(Vector2[] controlPoints)
@@ -17,9 +17,9 @@ public class SplineCurve
         }
 
         Vector2 prev = points[0];
-        for (int i = 1; i <= SEGMENTS; i++)
+        for (int i = 1; i <= segments; i++)
         {
-            Vector2 point = GetBezierPoint((float)i / SEGMENTS);
+            Vector2 point = GetBezierPoint((float)i / segments);
             lengths[i] = lengths[i - 1] + Vector2.Distance(prev, point);
             prev = point;
         }
@@ -27,14 +27,14 @@ public class SplineCurve
 
     public float GetLength()
     {
-        return lengths[SEGMENTS];
+        return lengths[segments];
     }
 
     public Vector2 CalculatePointByPos(float distance)
     {
         if (distance <= 0)
             return points[0];
-        if (distance >= lengths[SEGMENTS])
+        if (distance >= lengths[segments])
             return points[3];
 
         int i = 1;
@@ -43,7 +43,7 @@ public class SplineCurve
 
         float segment = lengths[i] - lengths[i - 1];
         float k = segment > 0 ? (distance - lengths[i - 1]) / segment : 0;
-        return GetBezierPoint((i - 1 + k) / SEGMENTS);
+        return GetBezierPoint((i - 1 + k) / segments);
     }
 
     Vector2 GetBezierPoint(float t)

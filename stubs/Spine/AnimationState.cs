@@ -21,7 +21,7 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            TrackEntry entry = new TrackEntry(trackIndex, animationName, data.GetDuration(animationName), loop);
+            TrackEntry entry = new TrackEntry(data.GetDuration(animationName), loop);
             while (tracks.Count <= trackIndex)
                 tracks.Add(null);
             tracks[trackIndex] = entry;

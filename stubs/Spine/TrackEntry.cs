@@ -3,23 +3,14 @@ namespace Spine
 {
     public class TrackEntry
     {
-        public readonly int TrackIndex;
-        public readonly string AnimationName;
         public readonly float AnimationEnd;
         public bool Loop;
         public float TrackTime;
 
-        internal TrackEntry(int trackIndex, string animationName, float animationEnd, bool loop)
+        internal TrackEntry(float animationEnd, bool loop)
         {
-            TrackIndex = trackIndex;
-            AnimationName = animationName;
             AnimationEnd = animationEnd;
             Loop = loop;
-        }
-
-        public override string ToString()
-        {
-            return AnimationName;
         }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         [NonSerialized] public float speed = 1f;
         [NonSerialized] readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         [NonSerialized] readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        [NonSerialized] readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         [NonSerialized] readonly HashSet<int> triggers = new HashSet<int>();
         [NonSerialized] AnimationClip clip;
         [NonSerialized] float clipTime;
@@ -71,14 +70,8 @@ namespace UnityEngine
         public bool GetBool(int id) => triggers.Contains(id) || (bools.TryGetValue(id, out bool v) && v);
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => floats[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-        public void SetInteger(int id, int value) => ints[id] = value;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => triggers.Add(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => triggers.Remove(id);
 
         // Starts the named clip at normalizedTime; it plays to its end unless a trigger or a true bool picks another.
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
@@ -97,7 +90,6 @@ namespace UnityEngine
         {
             bools.Clear();
             floats.Clear();
-            ints.Clear();
             triggers.Clear();
             Begin(controller != null ? controller.Find(controller.defaultClip) : null, 0f, false);
         }

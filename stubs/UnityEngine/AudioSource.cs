@@ -12,8 +12,6 @@ namespace UnityEngine
         public bool loop;
         [NonSerialized] bool playing;
         [NonSerialized] float startTime;
-        [NonSerialized] public AudioClip lastOneShot;
-        [NonSerialized] public float lastOneShotVolume;
 
         // Audio runs on real time: a clip lasts length / pitch seconds, a looping one until Stop.
         public bool isPlaying
@@ -34,17 +32,6 @@ namespace UnityEngine
         public void Stop()
         {
             playing = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            lastOneShot = clip;
-            lastOneShotVolume = volumeScale;
         }
     }
 }

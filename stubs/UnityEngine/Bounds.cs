@@ -56,8 +56,6 @@ namespace UnityEngine
             Encapsulate(b.max);
         }
 
-        public void Expand(float amount) => extents += new Vector3(amount, amount, amount) * 0.5f;
-        public void Expand(Vector3 amount) => extents += amount * 0.5f;
 
         public override string ToString() => "Center: " + center + ", Extents: " + extents;
     }

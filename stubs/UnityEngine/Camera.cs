@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         static readonly List<Camera> all = new List<Camera>();
 
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         float fixedAspect;
 

@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in: the player loop, the scene registry and the objects' life cycle.
-// The example drives it (Step, RunFrames, RunSeconds) and registers the scene builders that stand in for
+// The example drives it (Step, RunSeconds) and registers the scene builders that stand in for
 // Unity's scene files.
 using System;
 using System.Collections;
@@ -342,12 +342,6 @@ namespace UnityEngine
                 pendingScene = null;
                 LoadScene(s);
             }
-        }
-
-        public static void RunFrames(int frames)
-        {
-            for (int i = 0; i < frames; i++)
-                Step();
         }
 
         public static void RunSeconds(float seconds)

@@ -27,17 +27,5 @@ namespace UnityEngine
         {
             floats[nameID] = value;
         }
-
-        public float GetFloat(string propertyName)
-        {
-            return GetFloat(Shader.PropertyToID(propertyName));
-        }
-
-        public float GetFloat(int nameID)
-        {
-            float value;
-            floats.TryGetValue(nameID, out value);
-            return value;
-        }
     }
 }

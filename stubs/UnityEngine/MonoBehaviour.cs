@@ -39,10 +39,5 @@ namespace UnityEngine
         {
             Engine.StopCoroutines(this, null);
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

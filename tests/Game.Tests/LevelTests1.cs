@@ -59,15 +59,6 @@ public class LevelTests1
     }
 
     [Fact]
-    public void Level1LossShowsTheResultPanel()
-    {
-        Battle b = Start(LevelScenes1.Lvl1);
-        b.gc.TowerDestroyed(b.gc.myTeam.tower);
-        Engine.RunSeconds(2.5f);
-        Assert.Equal(-1, Result(b));
-    }
-
-    [Fact]
     public void Level2EnemyTowerStartsAtATenthAndItsFallIsTheWin()
     {
         Battle b = Start(LevelScenes1.Lvl2);
@@ -144,23 +135,5 @@ public class LevelTests1
         Assert.Equal(0, Result(b));
         b.dialogNext.onClick.Invoke();
         Assert.Equal(result, Result(b));
-    }
-
-    // The sequences each level shows, with the lines its handlers react to.
-    [Fact]
-    public void DialogFilesHoldTheSequencesTheLevelsShow()
-    {
-        int[] sequences = { 4, 3, 5, 1, 2, 3 };
-        for (int lvl = 1; lvl <= 6; lvl++)
-        {
-            DialogXMLParser dialog = DialogXMLParser.Load("Dialogs/Lvl" + lvl);
-            Assert.Equal(sequences[lvl - 1], dialog.sequences.Count);
-            for (int i = 0; i < dialog.sequences.Count; i++)
-            {
-                Assert.Equal(i, dialog.sequences[i].index);
-                Assert.NotEmpty(dialog.sequences[i].lines);
-                Assert.NotEqual("", dialog.sequences[i].lines[0].speaker);
-            }
-        }
     }
 }

@@ -92,6 +92,5 @@ public class NetworkTests : IClassFixture<NetworkTests.Match>
         Assert.Contains("[Analytics] GameRestart", match.a);
         Assert.Contains("[Analytics] GameRestart", match.b);
         Assert.Contains("Peer 1 left the session", match.b);
-        Assert.Matches(new Regex(@"net player1 \S+ \S+ rating 25 \| no session"), match.a);
     }
 }

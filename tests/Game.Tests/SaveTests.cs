@@ -24,12 +24,10 @@ public class SaveTests
         Engine.Step();
     }
 
+    // A save cut short, as a write broken off leaves it.
     static string Damage(string s)
     {
-        char[] c = s.ToCharArray();
-        int i = c.Length / 2;
-        c[i] = c[i] == 'A' ? 'B' : 'A';
-        return new string(c);
+        return s.Substring(0, s.Length / 2);
     }
 
     [Fact]

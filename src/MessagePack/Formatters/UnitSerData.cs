@@ -62,7 +62,7 @@ namespace MessagePack.Formatters {
 			offset += readSize;
 
 			string __key__ = default(string);
-			int __lvl__ = -1;
+			int __lvl__ = default(int);
 			int __progress__ = default(int);
 			int __bool__ = default(int);
 
