@@ -73,7 +73,7 @@ namespace UnityEngine
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => triggers.Add(id);
 
-        // Starts the named clip at normalizedTime; it plays to its end unless a trigger or a true bool picks another.
+        // Starts the named clip at normalizedTime; it plays to its end unless a clip listed before it is wanted.
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
             AnimationClip c = controller != null ? controller.Find(stateName) : null;
