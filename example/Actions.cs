@@ -61,7 +61,7 @@ public static class Actions
     {
         if (!button.isActiveAndEnabled)
             Print("  button " + button.name + " is not shown");
-        button.OnPointerClick(new PointerEventData());
+        button.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
     // Clicks the slot's button; says what the game did with it.
@@ -81,7 +81,7 @@ public static class Actions
 
     static PointerEventData Pointer(Battle b, Vector2 screen)
     {
-        return new PointerEventData { position = screen, pressPosition = screen, enterEventCamera = b.field.eventCamera };
+        return new PointerEventData(EventSystem.current) { position = screen, pressPosition = screen, enterEventCamera = b.field.eventCamera };
     }
 
     // A touch on the field at a world point: pointer down, then the click when it lifts.
@@ -143,7 +143,7 @@ public static class Actions
             release = null;
             r();
         }
-        if (b == null || b.pool == null)
+        if (b == null || b.pool == null || b.gc == null)
             return;
         Transform holder = b.pool.transform.Find("Explosion_holder");
         foreach (Transform fx in holder)

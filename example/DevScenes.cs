@@ -197,7 +197,7 @@ public static class DevScenes
             else if (verb == "draw")
                 Draw(go);
             else
-                go.GetComponent<Button>().OnPointerClick(new PointerEventData());
+                go.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
         }
         catch (Exception e)
         {

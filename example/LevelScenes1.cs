@@ -38,7 +38,7 @@ public static class LevelScenes1
             Console.WriteLine("  no battle in this scene");
         else if (verb == "aim")
         {
-            b.catapult.OnPointerClick(new PointerEventData());
+            b.catapult.OnPointerClick(new PointerEventData(EventSystem.current));
             Console.WriteLine("  catapult " + (b.ui.catapultBut.aiming ? "aiming: tap the target" : "not ready"));
         }
         else
@@ -46,7 +46,7 @@ public static class LevelScenes1
             Button next = posterNext != null && posterNext.isActiveAndEnabled ? posterNext : b.dialogNext;
             if (!next.isActiveAndEnabled)
                 Console.WriteLine("  no dialog is shown");
-            next.OnPointerClick(new PointerEventData());
+            next.OnPointerClick(new PointerEventData(EventSystem.current));
         }
         return true;
     }

@@ -291,7 +291,7 @@ public static class MenuScene
             case "open-chest":
                 if (chest.info == null || chest.info.chestType < 0)
                     Console.WriteLine("  the chest slot is empty");
-                chest.OnPointerClick(new PointerEventData());
+                chest.OnPointerClick(new PointerEventData(EventSystem.current));
                 return true;
             case "show-window":
                 menu.ShowWindow(args[0]);

@@ -107,7 +107,7 @@ public static class NetworkScene
     {
         if (Engine.activeScene == "network" && verb == "find-match")
         {
-            findMatch.OnPointerClick(new PointerEventData());
+            findMatch.OnPointerClick(new PointerEventData(EventSystem.current));
             return true;
         }
         if (Engine.activeScene != "netBattle")

@@ -46,6 +46,7 @@ public class ArrowCtrl : MonoBehaviour
 
         damage = _damage;
         dist = 0;
+        targPos = target.bounds.center;
         targetDist = Vector2.Distance(sourcePos, target.bounds.center);
         launched = true;
         transform.position = _source;
@@ -96,6 +97,7 @@ public class ArrowCtrl : MonoBehaviour
                 //use last pos unit if deleted
                 if (targetUnit!=null && !targetUnit.IsActive())
                 {
+                    targetUnit.OnDeadEvtUnReg(TargetLost);
                     targetUnit = null;
                     target = null;
                 }

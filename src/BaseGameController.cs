@@ -63,7 +63,7 @@ public class BaseGameController : MonoBehaviour
     }
     protected UnitData GetLocalTower(UnitData lvlTower)
     {
-        UnitData retTower = null;
+        UnitData retTower = lvlTower;
         if (MyLocalPlayer.inst != null)
         {
             if (lvlTower != null)

@@ -43,7 +43,7 @@ public class BogeyTower : BaseTower
 		{
 			if (actHealth / settings.health < nextDmgThreshold)
 			{
-				nextDmgThreshold = 0.9f;
+				nextDmgThreshold -= 0.1f;
 
 				Vector2 fxPos;
 				fxPos.x = UnityEngine.Random.Range(damegeFxPlace.min.x, damegeFxPlace.max.x);
@@ -81,7 +81,7 @@ public class BogeyTower : BaseTower
 	{
 		base.Update();
 
-		if (actHealth < settings.health)
+		if (!destroyed && actHealth < settings.health)
 		{
 			actHealth += (settings.health - actHealth) * (incredibleRegen ? 0.2f : 0.1f) * Time.deltaTime;
 			team.towerUI.UpdateTowerHealth(actHealth, settings.health);

@@ -162,7 +162,7 @@ public class BossShamanCtrl : UnitController
         ((UnitAnimation.BossShamanAnim)unitAnim).Atack(() => 
         {
             Vector2 eyesSpawnPos = ((UnitAnimation.BossShamanAnim)unitAnim).GetMagicPosition();
-            int eyesCount = Random.Range(spawnEyeCntMin, spawnEyeCntMax);
+            int eyesCount = Random.Range(spawnEyeCntMin, spawnEyeCntMax + 1);
             for (int i = 0; i < eyesCount; i++)
             {
                 UnitController eye = team.spawner.unitsPool.inst.GetObject("BossShamanEye").GetComp<UnitController>();

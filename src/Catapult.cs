@@ -253,7 +253,8 @@ public class Catapult : MonoBehaviour
     {
         if (actCooldown > 0)
         {
-            if (!disabled)
+            //the cooldown ends once the launched payload has exploded
+            if (!disabled && (payload == null || actCooldown > Time.deltaTime))
             {
                 actCooldown -= Time.deltaTime;
             }

@@ -100,7 +100,7 @@ public class CatapultLauncher : MonoBehaviour, IInitializePotentialDragHandler, 
                     launchVector = Quaternion.Euler(0, 0, flip ? angle - maxLaunchAngle : maxLaunchAngle - angle) * launchVector;
                 }
 
-                catapult.PrepareLaunch((mag - minLaunchSpeed) / maxLaunchSpeed);
+                catapult.PrepareLaunch((launchVector.magnitude - minLaunchSpeed) / (maxLaunchSpeed - minLaunchSpeed));
                 camCtrl.SetCamSize(mag);
             }
             else

@@ -67,6 +67,12 @@ public class CatapultPayload : MonoBehaviour
         {
             koef -= 0.05f;
             tempTarget = curve.GetPosition(launchPos, med, target, koef);
+
+            if (koef <= 0f)
+            {
+                tempTarget = target;
+                break;
+            }
         }
 
         while (Physics2D.OverlapCircle(tempTarget, settings.collRad, layerMask) == null)

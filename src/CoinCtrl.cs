@@ -91,10 +91,10 @@ public class CoinCtrl : MonoBehaviour
         {
             return;
         }
-        collected = true;
         UnitController unit = collision.GetComponent<UnitController>();
         if (unit != null)
         {
+            collected = true;
             ParticleSystem.MainModule m = flyParts.main;
             Color c = unit.team.color;
             m.startColor = new Color(c.r, c.g, c.b, m.startColor.color.a);
@@ -123,7 +123,7 @@ public class CoinCtrl : MonoBehaviour
         onCoinLandedAction = onCoinLanded;
     }
 
-    void Start()
+    void OnEnable()
     {
         StartCoroutine(Action());
     }

@@ -12,6 +12,6 @@ public class CoinsSettings : ScriptableObject
 
     public int GetCoinValue()
     {
-        return valuePerCoin + UnityEngine.Random.Range(-dispersion, dispersion);
+        return valuePerCoin + UnityEngine.Random.Range(-dispersion, dispersion + 1);
     }
 }

@@ -48,6 +48,7 @@ public class DragonBallCtrl : MonoBehaviour
         targetUnit.OnDeadEvtReg(TargetLost);
         damage = _damage;
 		dist = 0f;
+		targPos = target.bounds.center;
 		targetDist = Vector2.Distance(sourcePos, target.bounds.center);
 		launched = true;
         applied = false;
@@ -125,6 +126,7 @@ public class DragonBallCtrl : MonoBehaviour
 			{
                 if (!targetUnit.IsActive())
                 {
+                    targetUnit.OnDeadEvtUnReg(TargetLost);
                     targetUnit = null;
                     target = null;
                 }

@@ -66,7 +66,7 @@ public class DragonUnitCtrl : UnitController {
                 float[] dmg = new float[atcSize];
                 IDamagable[] ds = new IDamagable[atcSize];
                 for (int i = 0; i < atcSize; i++) {
-                    ds[i] = targets[targets.Count - i - 1].damagable;
+                    ds[i] = targets[i].damagable;
                     dmg[i] = UnityEngine.Random.Range(actRangeDamageMin, actRangeDamageMax);
                 }
                 RangeAtack(ds, dmg);

@@ -16,6 +16,7 @@ public class DruidMagicCtrl : MonoBehaviour
 
     Vector2 sourcePos;
     Collider2D target;
+    Vector2 targetPos;//last target position
 
     IDamagable targetUnit;//in case died
     float damage;
@@ -70,7 +71,8 @@ public class DruidMagicCtrl : MonoBehaviour
         BaseGameController.inst.gameOver.Event += OnGameEnd;
         launched = true;
         dist = 0;
-        targetDist = Vector2.Distance(sourcePos, target.bounds.center);
+        targetPos = target.bounds.center;
+        targetDist = Vector2.Distance(sourcePos, targetPos);
         spawnParticles.Stop(true, ParticleSystemStopBehavior.StopEmitting);
         flyParticles.Play();
         //destroy if cant find target
@@ -125,7 +127,7 @@ public class DruidMagicCtrl : MonoBehaviour
 
     void LateUpdate()
     {
-        if (applied)//Effect coordinates sync
+        if (applied && targetUnit != null && targetUnit.IsActive())//Effect coordinates sync
             effect.transform.position = ((Vector2)target.transform.position) + effectOffset;
     }
     void Update()
@@ -140,9 +142,11 @@ public class DruidMagicCtrl : MonoBehaviour
                 {
                     targetUnit = null;
                 }
+                if (targetUnit != null)
+                    targetPos = target.bounds.center;
 
                 dist += speed * Time.deltaTime;
-                Vector2 newPos = Vector2.Lerp(sourcePos, target.bounds.center, dist / targetDist);
+                Vector2 newPos = Vector2.Lerp(sourcePos, targetPos, dist / targetDist);
 
 
                 transform.position = newPos;

@@ -145,10 +145,10 @@ public class GameController : BaseGameController
         {
             case GameType.Network:
                 myTeam.coinsCollector.StartSpawner();
-                enemyTeam.coinsCollector.StartSpawner();
                 break;
             case GameType.Local:
                 myTeam.coinsCollector.StartSpawner();
+                enemyTeam.coinsCollector.StartSpawner();
                 break;
             default:
                 break;

@@ -164,6 +164,7 @@ public class GeneralAI : BaseAI
             foreach (IslandSensors islSens in BaseGameController.inst.lvlObjs.islandSens)
             {
                 jumpUnitRangeDist = 0;
+                jumpValue = 0;
                 UnitController jumpUnitMaxDist = null;
                 UnitController jumpUnitRange = null;
 

@@ -156,6 +156,8 @@ public class GiantUnitCtrl : UnitController
         
         for (int i = 0; i < units.Length; i++)
         {
+            if (units[i] == null)
+                continue;
             GameObject targ = units[i].GetGameObject();
             NetObject netObject = targ.GetComponent<NetObject>();
             if (netObject != null)
@@ -194,6 +196,8 @@ public class GiantUnitCtrl : UnitController
         
         for (int i = 0; i < atackData.netId.Length; i++)
         {
+            if (atackData.netId[i] == null)
+                continue;
             NetObject targ = SparksNet.rt.GetRtObject(atackData.spawnerId[i], atackData.netId[i]);
 
             if (targ != null)
@@ -219,7 +223,7 @@ public class GiantUnitCtrl : UnitController
 
         actMaxSplashedUnits = (settings as GiantUnitSettings).maxSplashedUnits;
         actSplashDamagePercent = (settings as GiantUnitSettings).splashDamagePercent;
-        hitsBuf = new Collider2D[actMaxSplashedUnits];
+        hitsBuf = new Collider2D[actMaxSplashedUnits + 1];
     }
 
 

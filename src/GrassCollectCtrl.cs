@@ -86,7 +86,7 @@ public class GrassCollectCtrl : MonoBehaviour
                 {
                     transform.rotation = Quaternion.Lerp(Const.QUAT_IDENT, transform.rotation, t);
                     transVect = Vector2.Lerp(dist.normalized, transVect, t);
-                    transform.Translate(transVect * travel);
+                    transform.Translate(transVect * travel, Space.World);
                 }
                 else
                 {
@@ -107,7 +107,7 @@ public class GrassCollectCtrl : MonoBehaviour
                 actRot = Mathf.LerpAngle(actRot, aimAngle, rotSpeed * Time.deltaTime);
                 transform.rotation = Quaternion.Euler(0, 0, actRot);
 
-                transform.Translate(transform.up * actSpeed * Time.deltaTime);
+                transform.Translate(transform.up * actSpeed * Time.deltaTime, Space.World);
 
                 if (distMag <= actSpeed * actSpeed / (2 * flyAcc) * stopDistKoef)
                 {

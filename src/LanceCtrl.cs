@@ -43,6 +43,7 @@ public class LanceCtrl : MonoBehaviour {
         targetUnit.OnDeadEvtReg(TargetLost);
         damage = _damage;
         dist = 0f;
+        targPos = target.bounds.center;
         targetDist = Vector2.Distance(sourcePos, target.bounds.center);
         launched = true;
         transform.position = _source;
@@ -84,6 +85,7 @@ public class LanceCtrl : MonoBehaviour {
         if (launched) {
             if (dist < targetDist) {
                 if (targetUnit != null && !targetUnit.IsActive()) {
+                    targetUnit.OnDeadEvtUnReg(TargetLost);
                     targetUnit = null;
                     target = null;
                 }

@@ -111,6 +111,7 @@ public class Lvl12Controller : BaseGameController
 	void WizardDead(IDamagable damagable)
 	{
 		wizard = null;
+		dialogueSeq = "WaitForEndOfGame";
 		GameOver(-1);
 	}
 

@@ -141,7 +141,7 @@ public class Lvl14Controller : BaseGameController
         {
             wt.Init();
         }
-        dialogueSeq = "Init";
+        dialogueSeq = string.Empty;
         InGameUI.inst.dialogWindow.ShowDialog(parsedDialog.sequences[0], 0);
         myTeam.coinsCollector.StartSpawner();
         enemyTeam.coinsCollector.StartSpawner();

@@ -211,7 +211,7 @@ public class Lvl20Controller : BaseGameController
                 break;
 
             case "WaitState3":
-                if(enemyTeam.tower.actHealth / enemyTeam.tower.settings.health < 0.75f)
+                if(enemyTeam.tower.actHealth / enemyTeam.tower.settings.health < 0.5f)
                 {
                     bossBig.SetState(2);
                     dialogueSeq = "WaitForEndOfGame";

@@ -94,7 +94,7 @@ public class Lvl7Controller : BaseGameController {
 		foreach (WatchTowerCtrl wt in lvlObjs.watchTowers) {
 			wt.Init();
 		}
-		dialogueSeq = "Init";
+		dialogueSeq = string.Empty;
 
 		InGameUI.inst.dialogWindow.ShowDialog(parsedDialog.sequences[0], 0);
 

@@ -705,7 +705,9 @@ public class MyLocalPlayer : MonoBehaviour
 
     public LocalPlayerSaveData ReloadPlayer()
     {
-        return Load(playerData.playerId);
+        string id = playerData.playerId;
+        playerData = null;
+        return Load(id);
     }
 
     LocalPlayerSaveData Load(string id)

@@ -22,16 +22,17 @@ public class NetSpawner : MonoBehaviour
             SparksNet.rt.AddSpawner(this);
     }
 
-    // registers under a new id "<keyPrefix>_<n>"; a spawned object's id carries the player's peer id
-    // ("<keyPrefix>_<peer>_<n>"), so that objects both players spawn at once differ; the default spawner's objects are
-    // the scene's, under the same id on every peer
+    // registers under a new id "<keyPrefix>_<n>"; a spawned object's id carries the player's peer id in its last part
+    // ("<keyPrefix>_<peer>-<n>"), so that objects both players spawn at once differ and the part before the last '_'
+    // stays the key prefix; the default spawner's objects are the scene's, under the same id on every peer
     public NetObject RegisterObj(GameObject obj, string keyPrefix)
     {
+        keyPrefix += "_";
         if (this != SparksNet.rt.defaultSpawner)
-            keyPrefix += "_" + SparksNet.rt.sessionInfo.myPlayer.peerId;
-        string netId = keyPrefix + "_" + counter++;
+            keyPrefix += SparksNet.rt.sessionInfo.myPlayer.peerId + "-";
+        string netId = keyPrefix + counter++;
         while (objects.ContainsKey(netId))
-            netId = keyPrefix + "_" + counter++;
+            netId = keyPrefix + counter++;
         return Register(obj, netId);
     }
 

@@ -32,7 +32,7 @@ public class NetworkSpawnerTest : MonoBehaviour
         GameObject go = inst.GetGameObject();
         var obj = go.GetComponent<TestSyncObj>();
         objlist.Add(obj);
-        var nObj = netSpawner.RegisterObj(go, testKey);
+        var nObj = netSpawner != null ? netSpawner.RegisterObj(go, testKey) : null;
         obj.Init();
         if (netObj != null)
         {
@@ -53,7 +53,7 @@ public class NetworkSpawnerTest : MonoBehaviour
     public NetObject SpawnKnown(string key, string netId)
     {
 
-        var inst = testPool.inst.GetObject(testKey,holder);
+        var inst = testPool.inst.GetObject(key,holder);
         GameObject go = inst.GetGameObject();
         var obj = go.GetComponent<TestSyncObj>();
         objlist.Add(obj);

@@ -23,7 +23,7 @@ public class OrksTotem : MonoBehaviour {
     Vector3 scale = Const.V3_ONE;
     scale.x = direction ? -1 : 1;
     transform.localScale = scale;
-    decay = true;
+    decay = false;
     decayT = 0f;
     gameObject.SetActive(true);
   }
@@ -49,13 +49,13 @@ public class OrksTotem : MonoBehaviour {
       if (decayT > .99f) {
         decay = false;
       }
-    } else {
+    } else if (decayT > .99f) {
       // Уничтожаем тотем - возвращаем в пул
       var poolable = GetComponent<PoolableObject>();
       if (poolable != null) {
         poolable.ReturnToPool();
       } else {
-        Destroy(this);
+        Destroy(gameObject);
       }
     }
   }

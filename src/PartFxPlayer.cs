@@ -19,8 +19,11 @@ public class PartFxPlayer : MonoBehaviour
         bool flag = false;
         foreach (var system in systems)
         {
-            flag = system.isPlaying;
-            break;
+            if (system.isPlaying)
+            {
+                flag = true;
+                break;
+            }
         }
         if (!flag)
         {

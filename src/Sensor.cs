@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 [ExecuteInEditMode]
@@ -15,7 +16,7 @@ public class Sensor : MonoBehaviour
     }
     public int GetObjsOverlapCount()
     {
-        Collider2D[] sensorOverlaps = new Collider2D[1];
+        List<Collider2D> sensorOverlaps = new List<Collider2D>();
         return coll.OverlapCollider(contFilter, sensorOverlaps);
     }
     public GameObject[] GetOverlappedObjs(int maxNum)

@@ -17,8 +17,10 @@ public class SettingsCurveTest : MonoBehaviour
             test = false;
 
             set = allArmy.GetUnit(testKey, testProg) as UnitSettings;
-            actHealth = set.health;
-            actRangeDamageMax = ((ArcherUnitSettings)set).rangeDamageMax;
+            if (set != null)
+                actHealth = set.health;
+            if (set is ArcherUnitSettings)
+                actRangeDamageMax = ((ArcherUnitSettings)set).rangeDamageMax;
         }
     }
 

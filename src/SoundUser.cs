@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 // Plays the clips of a preset from its own AudioSource on the set transform (or on SoundCloud's object)
@@ -8,6 +9,7 @@ public class SoundUser
     SoundPreset preset;
     Transform trans;
     AudioSource source;
+    Dictionary<Transform, AudioSource> sources = new Dictionary<Transform, AudioSource>();
 
     public void SetPreset(SoundPreset _preset)
     {
@@ -50,7 +52,11 @@ public class SoundUser
                 host = SoundCloud.inst.transform;
             if (host == null)
                 return;
-            source = host.gameObject.AddComponent<AudioSource>();
+            if (!sources.TryGetValue(host, out source) || source == null)
+            {
+                source = host.gameObject.AddComponent<AudioSource>();
+                sources[host] = source;
+            }
         }
         float pitch = 1f;
         float volume = 1f;

@@ -55,6 +55,7 @@ public class StoneCtrl : MonoBehaviour
         targetUnit.OnDeadEvtReg(TargetLost);
 		damage = _damage;
 		dist = 0f;
+		targPos = target.bounds.center;
 		targetDist = Vector2.Distance(sourcePos, target.bounds.center);
 		launched = true;
 		base.transform.position = _source;
@@ -99,6 +100,7 @@ public class StoneCtrl : MonoBehaviour
             {
                 if (!targetUnit.IsActive())
                 {
+                    targetUnit.OnDeadEvtUnReg(TargetLost);
                     targetUnit = null;
                     target = null;
                 }

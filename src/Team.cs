@@ -79,7 +79,8 @@ public class Team
 		}
 		else
 		{
-			spawnerUI.battery.BatteryDecline();
+			if (spawnerUI != null)
+				spawnerUI.battery.BatteryDecline();
 			return false;
 		}
 	}

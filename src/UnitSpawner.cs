@@ -235,7 +235,7 @@ public class UnitSpawner : MonoBehaviour
 		string[] keyPeaces = key.Split('_');
 
 		if (keyPeaces.Length > 1 && int.TryParse(keyPeaces[1], out int lvl))
-			return InstSpawn(key, lvl, netId);
+			return InstSpawn(keyPeaces[0], lvl, netId);
 
 		return null;	
 	}

@@ -32,7 +32,12 @@ public class WizardAirMagicCtrl : MonoBehaviour
 
     private void TargetLost(IDamagable targ)
     {
-        units.Remove(targ);
+        int i = units.IndexOf(targ);
+        if (i >= 0)
+        {
+            units.RemoveAt(i);
+            damage.RemoveAt(i);
+        }
     }
 
     public void Init(Vector2 _source, List<IDamagable> _units, List<float> _damage)
@@ -96,6 +101,7 @@ public class WizardAirMagicCtrl : MonoBehaviour
             }
         }
 
+        Destroy(meshFilt.mesh);
         meshFilt.mesh = CreateMesh(meshLocalPoints);
         meshRend.sortingLayerName = layerName;
         meshRend.sortingOrder = order;

@@ -174,10 +174,10 @@ public class WizardFireUnitCtrl : UnitController
 
 			Vector2 deltaPos = (Vector2)enemUnit.transform.position - position;
 			float dist = deltaPos.magnitude;
+			if (enemUnit.settings.flying)
+				dist /= 10.0f;
 			if (IsInRange(deltaPos) && dist < neareastDist)
 			{
-				if (enemUnit.settings.flying)
-					dist /= 10.0f;
 				neareastDist = dist;
 
 				neareastEnemy = enemUnit;

@@ -31,6 +31,7 @@ namespace UnitAnimation
             MagicCallback();
             AtackCallback();
             castEventFix = false;
+            animator.SetBool(healAtackHash, true);
 
         }
         void MagicCallback()

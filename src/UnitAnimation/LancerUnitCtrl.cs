@@ -102,8 +102,8 @@ public class LancerUnitCtrl : UnitController {
           }
         }
         // Пересекающие луч цели
-        Physics2D.RaycastNonAlloc(target.bounds.center, ((Vector2)target.bounds.center - pos).normalized, lanceHits, actLanceAtackDist, lanceFilter.layerMask.value);
-        for (int i = 0; i < lanceHits.Length; i++) {
+        int lanceCnt = Physics2D.RaycastNonAlloc(target.bounds.center, ((Vector2)target.bounds.center - pos).normalized, lanceHits, actLanceAtackDist, lanceFilter.layerMask.value);
+        for (int i = 0; i < lanceCnt; i++) {
           if (lanceHits[i]) {
             targetUnits[i] = lanceHits[i].transform.GetComponent<IDamagable>();
           }

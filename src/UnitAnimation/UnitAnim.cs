@@ -130,13 +130,13 @@ namespace UnitAnimation
         }
         public virtual void Walk(float speed)
         {
+            if (actWalkSpeed != speed)
+            {
+                actWalkSpeed = speed;
+                animator.SetFloat(speedHash, speed);
+            }
             if(stopped)
             {
-                if (actWalkSpeed != speed)
-                {
-                    actWalkSpeed = speed;
-                    animator.SetFloat(speedHash, speed);
-                }
                 animator.SetBool(walkHash, true);
                 stopped = false;
             }

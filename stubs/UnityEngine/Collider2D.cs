@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Collider2D (Unity engine, not rebuilt): plain-geometry 2D physics, shapes as world polygons.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -90,6 +91,17 @@ namespace UnityEngine
                 if (Physics2D.Overlap(b, c.bounds))
                     results[n++] = c;
             }
+            return n;
+        }
+
+        // The same into a list, which it clears first: all of them, whatever their number.
+        public int OverlapCollider(ContactFilter2D contactFilter, List<Collider2D> results)
+        {
+            Collider2D[] all = new Collider2D[Physics2D.colliders.Count];
+            int n = OverlapCollider(contactFilter, all);
+            results.Clear();
+            for (int i = 0; i < n; i++)
+                results.Add(all[i]);
             return n;
         }
 

@@ -19,7 +19,7 @@ public class BattleTests
 
     static void Click(UnityEngine.UI.Button button)
     {
-        button.OnPointerClick(new PointerEventData());
+        button.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
     // Spawns the unit of the army slot for the team and puts it at x on the ground.
@@ -48,6 +48,10 @@ public class BattleTests
         Assert.False(b.ui.briefWindow.gameObject.activeSelf);
         Engine.RunSeconds(2);
         Assert.True(b.gc.myTeam.energy > 9f);
+        // in a local battle both teams' coins appear
+        Engine.RunSeconds(6);
+        Assert.True(b.coins[0].spawnNum > 0);
+        Assert.True(b.coins[1].spawnNum > 0);
     }
 
     [Fact]
@@ -89,6 +93,47 @@ public class BattleTests
         Assert.Single(b.gc.myTeam.units);
         Assert.Empty(b.gc.enemyTeam.units);
         Assert.False(ork.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DragonAttacksTheNearestOfTheUnitsInItsRange()
+    {
+        Battle b = Start();
+        Click(b.ready);
+        UnitController dragon = b.gc.enemyTeam.spawner.InstSpawnLocal((UnitSettings)b.assets.sets["Dragon"]);
+        dragon.transform.position = new Vector3(0f, 3f, 0f);
+        dragon.lockMovements = true;
+        UnitController[] units = new UnitController[3];
+        for (int i = 0; i < units.Length; i++)
+        {
+            units[i] = b.gc.myTeam.spawner.InstSpawnLocal((UnitSettings)b.assets.sets["Weak"]);
+            units[i].transform.position = new Vector3(-1f - 1.5f * i, 0f, 0f);
+            units[i].lockMovements = true;
+        }
+        Engine.RunSeconds(5);
+        Assert.True(units[0].actHealth < units[0].settings.health);
+        Assert.True(units[1].actHealth < units[1].settings.health);
+        Assert.Equal(units[2].settings.health, units[2].actHealth);
+        Assert.Equal(b.gc.myTeam.tower.settings.health, b.gc.myTeam.tower.actHealth);
+    }
+
+    [Fact]
+    public void DruidPlaysItsHealingWhenItHealsAnAlly()
+    {
+        Battle b = Start();
+        Click(b.ready);
+        UnitController druid = Unit(b.gc.myTeam, 4, -7f), soldier = Unit(b.gc.myTeam, 1, -5f);
+        druid.lockMovements = soldier.lockMovements = true;
+        float health = soldier.actHealth = soldier.settings.health / 2;
+        bool healing = false;
+        for (int i = 0; i < 200 && !healing; i++)
+        {
+            Engine.Step();
+            healing = druid.unitAnim.animator.currentClipName == "HealAtack";
+        }
+        Assert.True(healing);
+        Engine.RunSeconds(2);
+        Assert.True(soldier.actHealth > health);
     }
 
     [Fact]
@@ -142,5 +187,14 @@ public class BattleTests
         Assert.True(near.actHealth < near.settings.health);
         Assert.Equal(far.settings.health, far.actHealth);
         Assert.Equal(b.gc.enemyTeam.tower.settings.health, b.gc.enemyTeam.tower.actHealth);
+
+        // a cooldown shorter than the flight: the shot still explodes, then the catapult loads again
+        cat.cooldown = 0.5f;
+        Engine.RunSeconds(cat.actCooldown + 0.5f);
+        float health = near.actHealth;
+        cat.Launch(new Vector2(-5f, 0f));
+        Engine.RunSeconds(3);
+        Assert.True(near.actHealth < health);
+        Assert.NotNull(cat.payload);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -51,6 +52,16 @@ public class LevelTests2
         wizard.Damage(10000f);
         Engine.Step();
         Assert.Equal(-1, Result(b));
+
+        // the level's sequence goes on after a restart: the new wizard's jump brings the next dialog
+        Engine.RunSeconds(0.5f);
+        b.restart.onClick.Invoke();
+        b.dialogNext.onClick.Invoke();
+        Engine.RunSeconds(1f);
+        wizard = b.gc.myTeam.units.Find(u => u is Lvl12Wizard);
+        wizard.transform.position = ((Lvl12Controller)b.gc).wizardJumpSensor.coll.bounds.center;
+        Engine.RunSeconds(0.5f);
+        Assert.True(b.ui.dialogWindow.IsShowed());
     }
 
     // The units walk onto the first items; then the orks' tower falls.
@@ -74,6 +85,23 @@ public class LevelTests2
     {
         Assert.Equal(-1, ItemsLevelResult(2));
         Assert.Equal(1, ItemsLevelResult(3));
+    }
+
+    [Fact]
+    public void BigOrkTakesItsSecondStateThenItsThirdAsItsTowerFalls()
+    {
+        Battle b = Start(LevelScenes2.Lvl20);
+        FieldInfo state = typeof(BossBigCtrl).GetField("stateNum", BindingFlags.Instance | BindingFlags.NonPublic);
+        BossBigCtrl big = ((Lvl20Controller)b.gc).bossBig;
+        BaseTower tower = b.gc.enemyTeam.tower;
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(0, state.GetValue(big));
+        tower.actHealth = tower.settings.health * 0.7f;
+        Engine.RunSeconds(1f);
+        Assert.Equal(1, state.GetValue(big));
+        tower.actHealth = tower.settings.health * 0.45f;
+        Engine.RunSeconds(1f);
+        Assert.Equal(2, state.GetValue(big));
     }
 
     [Fact]

@@ -26,21 +26,21 @@ public class NetworkTests : IClassFixture<NetworkTests.Match>
             string dir = Path.Combine(Path.GetTempPath(), "NetworkTests-" + Guid.NewGuid());
             Directory.CreateDirectory(dir);
             Process pa = Start("--relay --port " + port + " --device player-a --prefs " + Path.Combine(dir, "a.prefs") + " --do \"3:find-match 5:ready "
-                + "6:setting OrkTower health 5 7:test-spawn 8:test-text TestObj_1_0 hello 1 0 0 9:spawn 0 18:catapult -450 -450 21:catapult -450 -450 25:restart 28:quit\"");
+                + "6:setting OrkTower health 5 7:test-spawn 8:test-text TestObj_1-0 hello 1 0 0 9:spawn 0 18:catapult -450 -450 21:catapult -450 -450 25:restart 28:quit\"");
             string first = pa.StandardOutput.ReadLine();
             Assert.StartsWith("relay: listening", first);
             Process pb = Start("--port " + port + " --device player-b --prefs " + Path.Combine(dir, "b.prefs")
-                + " --army0 OrkTower,OrkWeak,OrkSoldier --do \"3:find-match 5:ready 7:test-spawn 9:spawn 0 10:test-text TestObj_2_0 bye 0 0 1 25:restart\"");
+                + " --army0 OrkTower,OrkWeak,OrkSoldier --do \"3:find-match 5:ready 7:test-spawn 9:spawn 0 10:test-text TestObj_2-0 bye 0 0 1 25:restart\"");
             System.Threading.Tasks.Task<string> outA = pa.StandardOutput.ReadToEndAsync(), outB = pb.StandardOutput.ReadToEndAsync();
             Assert.True(pa.WaitForExit(120000) && pb.WaitForExit(120000), "the players did not finish");
             a = first + "\n" + outA.Result;
             b = outB.Result;
         }
 
-        static Process Start(string args)
+        internal static Process Start(string args, string scene = "network --seconds 31")
         {
             string example = Path.Combine(AppContext.BaseDirectory, "Example.dll");
-            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + example + "\" network --seconds 31 " + args);
+            ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + example + "\" " + scene + " " + args);
             info.RedirectStandardOutput = true;
             info.UseShellExecute = false;
             return Process.Start(info);
@@ -59,7 +59,7 @@ public class NetworkTests : IClassFixture<NetworkTests.Match>
     {
         // each spawn event makes the test object on the other side under its own id; its text event gives it the text
         // and colour that its player sent
-        foreach (string shown in new[] { "test TestObj_1_0 \"hello\" RGBA(1.000, 0.000, 0.000, 1.000)", "test TestObj_2_0 \"bye\" RGBA(0.000, 0.000, 1.000, 1.000)" })
+        foreach (string shown in new[] { "test TestObj_1-0 \"hello\" RGBA(1.000, 0.000, 0.000, 1.000)", "test TestObj_2-0 \"bye\" RGBA(0.000, 0.000, 1.000, 1.000)" })
         {
             Assert.Contains(shown, match.a);
             Assert.Contains(shown, match.b);
@@ -92,5 +92,15 @@ public class NetworkTests : IClassFixture<NetworkTests.Match>
         Assert.Contains("[Analytics] GameRestart", match.a);
         Assert.Contains("[Analytics] GameRestart", match.b);
         Assert.Contains("Peer 1 left the session", match.b);
+    }
+
+    [Fact]
+    public void TestObjectSpawnsWithoutASession()
+    {
+        Process p = Match.Start("--do \"1:test-spawn\" --prefs " + Path.Combine(Path.GetTempPath(), "NetworkTests-" + Guid.NewGuid() + ".prefs"), "netBattle --seconds 2");
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        Assert.Contains("> test-spawn", output);
+        Assert.DoesNotContain("[Error]", output);
     }
 }

@@ -3,5 +3,8 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
     }
 }

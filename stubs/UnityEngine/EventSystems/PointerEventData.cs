@@ -4,6 +4,10 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData : BaseEventData
     {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
