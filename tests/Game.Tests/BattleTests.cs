@@ -105,11 +105,7 @@ public class BattleTests
         dragon.lockMovements = true;
         UnitController[] units = new UnitController[3];
         for (int i = 0; i < units.Length; i++)
-        {
-            units[i] = b.gc.myTeam.spawner.InstSpawnLocal((UnitSettings)b.assets.sets["Weak"]);
-            units[i].transform.position = new Vector3(-1f - 1.5f * i, 0f, 0f);
-            units[i].lockMovements = true;
-        }
+            units[i] = LevelTests2.Unit(b, "Weak", -1f - 1.5f * i);
         Engine.RunSeconds(5);
         Assert.True(units[0].actHealth < units[0].settings.health);
         Assert.True(units[1].actHealth < units[1].settings.health);

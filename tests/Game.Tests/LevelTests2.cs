@@ -10,7 +10,7 @@ public class LevelTests2
         return LevelTests1.Start(scene);
     }
 
-    static UnitController Unit(Battle b, string key, float x)
+    internal static UnitController Unit(Battle b, string key, float x)
     {
         UnitController u = b.gc.myTeam.spawner.InstSpawnLocal((UnitSettings)b.assets.sets[key]);
         u.transform.position = new Vector3(x, 0f, u.transform.position.z);
