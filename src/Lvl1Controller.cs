@@ -108,8 +108,8 @@ public class Lvl1Controller : BaseGameController
 
         if (result > 0 && MyLocalPlayer.inst != null)
         {
-            bool rewone = MyLocalPlayer.inst.UpdateProgress(0, 0);
-            if (SparksNet.inst != null && rewone)
+            bool giveChest = MyLocalPlayer.inst.UpdateProgress(0, 0);
+            if (SparksNet.inst != null && giveChest)
             {
                 SparksNet.inst.myPlayer.AddChest(0);
             }

@@ -91,8 +91,8 @@ public class Lvl20Controller : BaseGameController
 
         if (result > 0 && MyLocalPlayer.inst != null)
         {
-            bool b = MyLocalPlayer.inst.UpdateProgress(0, 19);
-            if (SparksNet.inst != null && b)
+            bool giveChest = MyLocalPlayer.inst.UpdateProgress(0, 19);
+            if (SparksNet.inst != null && giveChest)
             {
                 SparksNet.inst.myPlayer.AddChest(0);
             }

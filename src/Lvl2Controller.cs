@@ -73,8 +73,8 @@ public class Lvl2Controller : BaseGameController
 
         if (result > 0 && MyLocalPlayer.inst != null)
         {
-            bool b = MyLocalPlayer.inst.UpdateProgress(0, 1);
-            if(SparksNet.inst != null && b)
+            bool giveChest = MyLocalPlayer.inst.UpdateProgress(0, 1);
+            if(SparksNet.inst != null && giveChest)
             {
                 SparksNet.inst.myPlayer.AddChest(0);
             }

@@ -42,14 +42,14 @@ public class Lvl3Controller : BaseGameController
             teams[0].playerInfo = CreatePlayerBySO(localPlayer);
         }
 
-        var playerInfo = CreatePlayerBySO(lvlEnemy);
-        if (playerInfo.primaryColorNum == teams[0].playerInfo.primaryColorNum)
+        var enemyInfo = CreatePlayerBySO(lvlEnemy);
+        if (enemyInfo.primaryColorNum == teams[0].playerInfo.primaryColorNum)
         {
-            var primaryColorNum = playerInfo.primaryColorNum;
-            playerInfo.primaryColorNum = playerInfo.secondaryColorNum;
-            playerInfo.secondaryColorNum = primaryColorNum;
+            var primaryColorNum = enemyInfo.primaryColorNum;
+            enemyInfo.primaryColorNum = enemyInfo.secondaryColorNum;
+            enemyInfo.secondaryColorNum = primaryColorNum;
         }
-        teams[1].playerInfo = playerInfo;
+        teams[1].playerInfo = enemyInfo;
 
         for (var i = 0; i < teams.Length; i++)
         {

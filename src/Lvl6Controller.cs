@@ -117,8 +117,8 @@ public class Lvl6Controller : BaseGameController {
 		ai.Init(enemyTeam, myTeam);
 		ai.DisableBehaviour();
 
-		foreach (GrassCollectCtrl msr in grasses) {
-			msr.Init();
+		foreach (GrassCollectCtrl grass in grasses) {
+			grass.Init();
 		}
 	}
 
@@ -150,8 +150,8 @@ public class Lvl6Controller : BaseGameController {
 		ai.Init(enemyTeam, myTeam);
 		ai.DisableBehaviour();
 
-		foreach (GrassCollectCtrl msr in grasses) {
-			msr.Init();
+		foreach (GrassCollectCtrl grass in grasses) {
+			grass.Init();
 		}
 	}
 
