@@ -331,8 +331,7 @@ public class BaseGameController : MonoBehaviour
 
     protected BaseTower InstTower(int place, UnitSerData serData)
     {
-        UnitData loclUnitData = allArmy.GetUnitDataBySerData(serData);
-        return InstTower(place, loclUnitData);
+        return InstTower(place, allArmy.GetUnitDataBySerData(serData));
     }
 
     protected void PopulateUnitPool(UnitData[] unitsData)

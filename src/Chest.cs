@@ -71,8 +71,8 @@ public class Chest : MonoBehaviour, IPointerClickHandler
     {
         if (info != null && showed)
         {
-            int ttimer = (int)(info.setUpTime + info.timeToOpen - SparksNet.inst.GetServerTimeOfflineEpoch());
-            timer.SetValue(ttimer);
+            int secondsLeft = (int)(info.setUpTime + info.timeToOpen - SparksNet.inst.GetServerTimeOfflineEpoch());
+            timer.SetValue(secondsLeft);
         }
     }
 

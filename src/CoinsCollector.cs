@@ -197,7 +197,7 @@ public class CoinsCollector : MonoBehaviour
 
     void CollectEvtSend(CoinCtrl coin, int _teamNum)
     {
-        CollectEvtClass evtData = new CollectEvtClass { num = coin.number, value = coin.value, place = (Vector2)coin.transform.position, teamNum = _teamNum };
+        CollectEvtClass evtData = new CollectEvtClass { num = coin.number, value = coin.value, place = coin.transform.position, teamNum = _teamNum };
         byte[] evtDataBytes = MessagePackSerializer.Serialize(evtData);
         netObj.SendEvent((int)CoinsEvt.Collect, evtDataBytes);
     }

@@ -214,30 +214,30 @@ public class GeneralAI : BaseAI
                     islSens.onGround.SetMask(team.settings.units | enemy.settings.units);
                     GameObject[] onIsl = islSens.onGround.GetOverlappedObjs(20);
                     if (onIsl.Length <= 0) { continue; }
-                    float towerTeam = 0;
-                    float towerEnemy = 0;
-                    foreach (GameObject objAI in onIsl)
+                    float teamTankPower = 0;
+                    float enemyTankPower = 0;
+                    foreach (GameObject islObj in onIsl)
                     {
-                        UnitController ai = objAI.GetComponent<UnitController>();
-                        if (ai == null) continue;
-                        if (ai.team == team)
+                        UnitController islUnit = islObj.GetComponent<UnitController>();
+                        if (islUnit == null) continue;
+                        if (islUnit.team == team)
                         {
-                            towerTeam += ai.settings.tankPower;
+                            teamTankPower += islUnit.settings.tankPower;
                         }
-                        if (ai.team == enemy)
+                        if (islUnit.team == enemy)
                         {
-                            towerEnemy += ai.settings.tankPower;
+                            enemyTankPower += islUnit.settings.tankPower;
                         }
                     }
-                    if (towerTeam == 0)
+                    if (teamTankPower == 0)
                     {
                         jumpUnit = jumpUnitMaxDist;
                         break;
                     }
                     float islTankDiff = 0;
-                    if (towerEnemy > 0 || towerTeam > 0)
+                    if (enemyTankPower > 0 || teamTankPower > 0)
                     {
-                        islTankDiff = (towerEnemy - towerTeam) / Mathf.Max(towerEnemy, towerTeam);
+                        islTankDiff = (enemyTankPower - teamTankPower) / Mathf.Max(enemyTankPower, teamTankPower);
                     }
                     if (islTankDiff > currIslMaxScore)
                     {
@@ -318,10 +318,10 @@ public class GeneralAI : BaseAI
             {
                 if (CheckAttension(enemyUnit.transform.position) == false) continue;
                 float aoeScore = 0;
-                Collider2D[] enemys = Physics2D.OverlapCircleAll(enemyUnit.transform.position,
+                Collider2D[] found = Physics2D.OverlapCircleAll(enemyUnit.transform.position,
                     testPaylSet.exploadRadius, testPaylSet.mask);
 
-                foreach (Collider2D col in enemys)
+                foreach (Collider2D col in found)
                 {
                     IDamagable id = col.GetComponent<IDamagable>();
                     if (id == null) continue;

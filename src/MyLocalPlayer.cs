@@ -389,9 +389,9 @@ public class MyLocalPlayer : MonoBehaviour
     {
         MsgPackInit.InitMessagePack();
         string tKey = addKey.Substring(0, 3) + "~58%369" + addKey + "+!175";
-        var encryptedData = LZ4MessagePackSerializer.Serialize(save);
+        var serializedData = LZ4MessagePackSerializer.Serialize(save);
 
-        byte[] tData = SimpleCryptor.Encode(encryptedData, tKey);
+        byte[] tData = SimpleCryptor.Encode(serializedData, tKey);
 
         return Convert.ToBase64String(tData);
     }
@@ -435,16 +435,16 @@ public class MyLocalPlayer : MonoBehaviour
                 playerData.armies[i] = new ArmySerData();
             }
 
-            ArmySerData player = playerInfo.armies[i];
+            ArmySerData army = playerInfo.armies[i];
 
-            playerData.armies[i].tower = player.tower;
+            playerData.armies[i].tower = army.tower;
             if (playerData.armies[i].units == null)
             {
-                playerData.armies[i].units = new UnitSerData[player.units.Length];
+                playerData.armies[i].units = new UnitSerData[army.units.Length];
             }
             for(int j = 0; j< playerData.armies[i].units.Length; j++)
             {
-                playerData.armies[i].units[j] = player.units[j];
+                playerData.armies[i].units[j] = army.units[j];
             }
         }
         SetPlayerSynchState(SyncState.Network);
@@ -463,7 +463,7 @@ public class MyLocalPlayer : MonoBehaviour
         playerData.secondaryColorNum = playerInfo.secondaryColorNum;
         SetPlayerSynchState(SyncState.Synchronized);
 
-        bool flag = true;
+        bool armiesComplete = true;
         playerData.selectedArmy = playerInfo.selectedArmy;
 
         if (playerData.armies == null)
@@ -477,25 +477,25 @@ public class MyLocalPlayer : MonoBehaviour
                 playerData.armies[i] = new ArmySerData();
             }
 
-            ArmySerData player = playerInfo.armies[i];
-            if (player != null)
+            ArmySerData army = playerInfo.armies[i];
+            if (army != null)
             {
-                playerData.armies[i].tower = player.tower;
+                playerData.armies[i].tower = army.tower;
                 if (playerData.armies[i].units == null)
                 {
-                    playerData.armies[i].units = new UnitSerData[player.units.Length];
+                    playerData.armies[i].units = new UnitSerData[army.units.Length];
                 }
                 for (int j = 0; j < playerData.armies[i].units.Length; j++)
                 {
-                    playerData.armies[i].units[j] = player.units[j];
+                    playerData.armies[i].units[j] = army.units[j];
                 }
             }
             else
             {
-                flag = false;
+                armiesComplete = false;
             }
         }
-        if (flag)
+        if (armiesComplete)
         {
             SetArmySynchState(SyncState.Synchronized);
         }
@@ -553,9 +553,9 @@ public class MyLocalPlayer : MonoBehaviour
         string tplayerId = playerData.playerId;
         RecheckArmies();
         string tKey = tplayerId.Substring(0, 3) + "~58%369" + tplayerId + "+!175";
-        var encryptedData = LZ4MessagePackSerializer.Serialize(playerData);
+        var serializedData = LZ4MessagePackSerializer.Serialize(playerData);
 
-        byte[] tData = SimpleCryptor.Encode(encryptedData, tKey);
+        byte[] tData = SimpleCryptor.Encode(serializedData, tKey);
         string tDataStr = Convert.ToBase64String(tData);
 
         PlayerPrefs.SetString("Player_" + tplayerId, tDataStr);
@@ -609,15 +609,15 @@ public class MyLocalPlayer : MonoBehaviour
 
     private bool RecheckArmies()
     {
-        bool flag = false;
+        bool changed = false;
         for (int i = 0; i < 3; i++)
         {
-            ArmySerData player = playerData.armies[i];
-            if(player == null)
+            ArmySerData army = playerData.armies[i];
+            if(army == null)
             {
-                player = new ArmySerData { units = new UnitSerData[5] };
+                army = new ArmySerData { units = new UnitSerData[5] };
             }
-            UnitSerData tower = player.tower;
+            UnitSerData tower = army.tower;
             if (tower != null)
             {
                 UnitSerData sTower = GetUnit(tower.key);
@@ -625,19 +625,19 @@ public class MyLocalPlayer : MonoBehaviour
                 {
                     if(sTower.lvl != tower.lvl || sTower.bools != tower.bools)
                     {
-                        flag = true;
-                        player.tower = sTower;
+                        changed = true;
+                        army.tower = sTower;
                     }
                 }
                 else
                 {
-                    flag = true;
-                    player.tower = null;
+                    changed = true;
+                    army.tower = null;
                 }
             }
-            for (int j = 0; j < player.units.Length; j++)
+            for (int j = 0; j < army.units.Length; j++)
             {
-                UnitSerData unit = player.units[j];
+                UnitSerData unit = army.units[j];
                 if (unit != null)
                 {
                     UnitSerData sUnit = GetUnit(unit.key);
@@ -645,20 +645,20 @@ public class MyLocalPlayer : MonoBehaviour
                     {
                         if (sUnit.lvl != unit.lvl || sUnit.bools != unit.bools)
                         {
-                            flag = true;
-                            player.units[j] = sUnit;
+                            changed = true;
+                            army.units[j] = sUnit;
                         }
                     }
                     else
                     {
-                        flag = true;
-                        player.units[j] = null;
+                        changed = true;
+                        army.units[j] = null;
                     }
                 }
             }
-            playerData.armies[i] = player;
+            playerData.armies[i] = army;
         }
-        return flag;
+        return changed;
     }
 
     public void SetPlayerSynchState(SyncState state)

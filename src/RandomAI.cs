@@ -105,7 +105,7 @@ public class RandomAI : BaseAI
             {
                 float maxTowerDistUnitScore = 0;
                 UnitController towerDistUnit = null;
-                UnitController secondUnit = null;
+                UnitController rangeUnit = null;
                 GameObject[] allJumps; ;
                 if (isl.transform.position.x > myTowerPos.x)
                 {
@@ -135,15 +135,15 @@ public class RandomAI : BaseAI
                             }
                             if (u.settings.range && distance > maxTowerDistUnitScore)
                             {
-                                secondUnit = u;
+                                rangeUnit = u;
                                 maxTowerDistUnitScore = distance;
                             }
                         }
                     }
                 }
-                if (secondUnit != null)
+                if (rangeUnit != null)
                 {
-                    unit = secondUnit;
+                    unit = rangeUnit;
                     break;
                 }
                 if (towerDistUnit != null)
@@ -237,7 +237,7 @@ public class RandomAI : BaseAI
         { return; }
         PayloadSettings testSet = team.tower.catapult.testPayloadSet;
         UnitController bestUnit = null;
-        float dogeTowerScore = 0;
+        float bestScore = 0;
         if (enemy.units.Count > 0)
         {
             foreach (UnitController unit in enemy.units)
@@ -278,27 +278,27 @@ public class RandomAI : BaseAI
                     }
 
                 }
-                if (score > dogeTowerScore)
+                if (score > bestScore)
                 {
-                    dogeTowerScore = score;
+                    bestScore = score;
                     bestUnit = unit;
                 }
             }
         }
 
-        if (bestUnit != null && dogeTowerScore >= catapultScoreThreshold)
+        if (bestUnit != null && bestScore >= catapultScoreThreshold)
         {
 
-            float unitForce = bestUnit.velocity.x;
+            float unitSpeed = bestUnit.velocity.x;
             float projectileSpeed = testSet.speed;
             if (team.tower.transform.position.x - bestUnit.transform.position.x < 0)
             { projectileSpeed = -projectileSpeed; }
-            float tForce = unitForce / projectileSpeed;
+            float relSpeed = unitSpeed / projectileSpeed;
             Vector2 catapultTarget = bestUnit.transform.position;
-            catapultTarget.x += unitForce * 0.2f;
-            if (tForce > 1 || tForce < -1) //Abs(tForce) != Inf
+            catapultTarget.x += unitSpeed * 0.2f;
+            if (relSpeed > 1 || relSpeed < -1) //Abs(relSpeed) != Inf
             { return; }
-            catapultTarget.x += tForce * (team.tower.transform.position.x - catapultTarget.x) / (1 + tForce);
+            catapultTarget.x += relSpeed * (team.tower.transform.position.x - catapultTarget.x) / (1 + relSpeed);
             catapultTarget.x += Random.Range(-1f, 1f);
             if (Mathf.Abs(catapultTarget.x - team.tower.transform.position.x) < testSet.exploadRadius)
             { return; }

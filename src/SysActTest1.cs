@@ -5,7 +5,7 @@ public class SysActTest1 : MonoBehaviour
     public bool sub;
     public bool uns;
     public SysActTest testTarget;
-    private void Method()
+    private void LogDeath()
     {
 
         Debug.Log("+ " + gameObject.name);
@@ -16,12 +16,12 @@ public class SysActTest1 : MonoBehaviour
         if(sub)
         {
             sub = false;
-            testTarget.OnDeadEvtReg(Method);
+            testTarget.OnDeadEvtReg(LogDeath);
         }
         if(uns)
         {
             uns = false;
-            testTarget.OnDeadEvtUnReg(Method);
+            testTarget.OnDeadEvtUnReg(LogDeath);
         }
     }
 }

@@ -53,7 +53,7 @@ public class Team
 	public void ApplyCollectedCoins()
 	{
 		if (MyResources.inst != null)
-			MyResources.inst.AddResource(0, collectedCoinsValue);
+			MyResources.inst.AddResource(MyResources.ResourceType.Gold, collectedCoinsValue);
 	}
 
 	public void AddUnit(UnitController unit)

@@ -93,19 +93,19 @@ public class TestSettingsSynch : MonoBehaviour
         {
             switch (t)
             {
-                case 1://weak
+                case UnitSettings.SettingsType.weak:
                     SendUW(set, ind);
                     break;
-                case 2://archer
+                case UnitSettings.SettingsType.archer:
                     SendUA(set, ind);
                     break;
-                case 3://giant
+                case UnitSettings.SettingsType.giant:
                     SendUG(set, ind);
                     break;
-                case 4://soldier
+                case UnitSettings.SettingsType.soldier:
                     SendUS(set, ind);
                     break;
-                case 5://ork
+                case UnitSettings.SettingsType.ork:
                     SendUO(set, ind);
                     break;
             }
@@ -197,13 +197,12 @@ public class TestSettingsSynch : MonoBehaviour
     private void SendUO(UnitSettings set, int index)
     {
 
-        var s = ((UnitSettings)set);
         var evt = new UOEvtClass()
         {
             index = index,
-            armor = s.armor,
-            atackDamageMin = s.atackDamageMin,
-            atackDamageMax = s.atackDamageMax,
+            armor = set.armor,
+            atackDamageMin = set.atackDamageMin,
+            atackDamageMax = set.atackDamageMax,
             atackRate = set.atackRate,
             avoidence = set.avoidence,
             buildTime = set.buildTime,
@@ -295,7 +294,7 @@ public class TestSettingsSynch : MonoBehaviour
     }
     private void RecUO(UOEvtClass data)
     {
-        var set = (UnitSettings)uSettings[data.index];
+        var set = uSettings[data.index];
         set.armor = data.armor;
         set.atackDamageMin = data.atackDamageMin;
         set.atackDamageMax = data.atackDamageMax;

@@ -70,11 +70,11 @@ public class TestSyncObj : MonoBehaviour
 	{
 		autoUpdateClass = MessagePack.MessagePackSerializer.Deserialize<AutoUpadateClass>(data);
 
-		Vector3 tempVector = visObj.position;
+		Vector3 visPos = visObj.position;
 
 		transform.position = autoUpdateClass.pos;
 
-		visObj.position = tempVector;
+		visObj.position = visPos;
 	}
 
 	void Update()
