@@ -106,10 +106,10 @@ public class ArcherUnitCtrl : UnitController
     IDamagable GetRangeTarget(IDamagable prevTarget)
     {
         //AtackableUnitsList<k> - registered units;
-        List<UnitController> l = enemy.units;
+        List<UnitController> enemyUnits = enemy.units;
         UnitController target = null;
         IDamagable ret = null;
-        if (l.Count > 0)
+        if (enemyUnits.Count > 0)
         {
             UnitController prev = null;
             if (prevTarget != null)
@@ -132,20 +132,20 @@ public class ArcherUnitCtrl : UnitController
             if (target == null)
             {
                 float minDist = float.MaxValue;
-                foreach (UnitController a in l)
+                foreach (UnitController unit in enemyUnits)
                 {
                     // dead target nepravilno registered 
-                    if (!a.IsActive()) continue;
+                    if (!unit.IsActive()) continue;
 
-                    Vector2 deltaPos = a.transform.position - transform.position;
+                    Vector2 deltaPos = unit.transform.position - transform.position;
                     if (IsInRange(deltaPos))
                     {
                         float dist = deltaPos.magnitude;
                         if (dist < minDist)
                         {
-                            if (a.settings.flying) dist = dist / 10f;
+                            if (unit.settings.flying) dist = dist / 10f;
                             minDist = dist;
-                            target = a;
+                            target = unit;
                         }
                     }
 
@@ -281,7 +281,7 @@ public class ArcherUnitCtrl : UnitController
         StartCoroutine(IgnoreCollisionFix());
         hitFilter.useLayerMask = true;
         hitFilter.layerMask = LayerMask.GetMask("NeutralWatchTower");
-        hitFilter.layerMask |= (int)(enemy.settings.units | enemy.settings.tower | enemy.settings.other | enemy.settings.watchTower);
+        hitFilter.layerMask |= enemy.settings.units | enemy.settings.tower | enemy.settings.other | enemy.settings.watchTower;
         base.PostInit();
         ArcherUnitSettings arset = (ArcherUnitSettings)settings;
         actRangeDamageMin = arset.rangeDamageMin;

@@ -56,6 +56,6 @@ public class ArcherUnitSettings : UnitSettings
 
     public override void Apply(int t = -1, bool net = false)
     {
-        base.Apply( 2, net);//battle archer
+        base.Apply( SettingsType.archer, net);//battle archer
     }
 }

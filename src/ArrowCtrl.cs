@@ -66,9 +66,9 @@ public class ArrowCtrl : MonoBehaviour
 
         //calc mid projectile point
         Vector2 dr = Vector3.Cross(_targetPos - _sourcePos, Const.V3_FWD).normalized;
-        float sign = _sourcePos.x - _targetPos.x;
+        float distX = _sourcePos.x - _targetPos.x;
         Vector2 mid = Vector2.Lerp(_sourcePos, _targetPos, 0.5f) +
-            (dr * Mathf.Pow(Mathf.Abs(sign)* _curveKoef, 1.5f)) * Mathf.Sign(sign);
+            (dr * Mathf.Pow(Mathf.Abs(distX)* _curveKoef, 1.5f)) * Mathf.Sign(distX);
         return mid;
     }
 

@@ -39,7 +39,7 @@ public class BaseTower : MonoBehaviour, IDamagable
 
 	public Vector2 GetCoinPos(int num)
 	{
-		return  (Vector2)transform.position + Vector2.Scale(coinsPlace + coinOffset, (Vector2)transform.lossyScale);
+		return  (Vector2)transform.position + Vector2.Scale(coinsPlace + coinOffset, transform.lossyScale);
 	}
 
 	public bool IsRepairable()

@@ -305,8 +305,7 @@ public class BossBigCtrl : UnitController
 
         if (groundSensor != null)
         {
-            int lMask = Physics2D.GetLayerCollisionMask(gameObject.layer);
-            groundSensor.SetMask((LayerMask)lMask);
+            groundSensor.SetMask(Physics2D.GetLayerCollisionMask(gameObject.layer));
             grounded = groundSensor.IsOverlapped();
         }
 

@@ -55,9 +55,9 @@ public class BossBoarCtrl : UnitController {
 				Vector3 d;
 				do {
 					d = enemy.tower.transform.position;
-					var x = d.x;
+					var enemyTowerX = d.x;
 					d = team.tower.transform.position;
-					tX = Random.Range(x, d.x);
+					tX = Random.Range(enemyTowerX, d.x);
 					// не достаточно близко стоять друг к другу
 					d = this.transform.position;
 				} while (Mathf.Abs(tX - d.x) < 4.0f);

@@ -61,7 +61,7 @@ public class CatapultPayload : MonoBehaviour
         Vector2 tempTarget = target;
         float koef = 1f;
 
-        var layerMask = (LayerMask)Physics2D.GetLayerCollisionMask(LayerMask.NameToLayer("CatapultPayload"));
+        var layerMask = Physics2D.GetLayerCollisionMask(LayerMask.NameToLayer("CatapultPayload"));
 
         while (Physics2D.OverlapCircle(tempTarget, settings.collRad, layerMask))
         {
@@ -128,8 +128,7 @@ public class CatapultPayload : MonoBehaviour
         {
             dist += settings.speed * Time.deltaTime;
 
-            var poin = curve.GetPosition(launchPos, med, target, dist / targetDist);
-            transform.position = poin;
+            transform.position = curve.GetPosition(launchPos, med, target, dist / targetDist);
 
             if (dist >= targetDist)
             {

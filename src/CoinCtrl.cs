@@ -74,10 +74,10 @@ public class CoinCtrl : MonoBehaviour
     {
         value = 0;
         collector = null;
-        IPoolable pool = GetComponent<IPoolable>();
-        if (pool != null)
+        IPoolable poolable = GetComponent<IPoolable>();
+        if (poolable != null)
         {
-            pool.ReturnToPool();
+            poolable.ReturnToPool();
         }
         else
         {

@@ -61,10 +61,9 @@ public class DragonBallCtrl : MonoBehaviour
 
 	public static Vector2 CalcMed(Vector2 _targetPos, Vector2 _sourcePos)
 	{
-		Vector2 normalized = Vector3.Cross(_targetPos - _sourcePos, Const.V3_FWD).normalized;
-        float num = _sourcePos.x - _targetPos.x;
-		Vector2 result = Vector2.Lerp(_sourcePos, _targetPos, 0.5f) + normalized * Mathf.Pow(Mathf.Abs(num) * 0.33f, 1.5f) * Mathf.Sign(num);
-        return result;
+		Vector2 normal = Vector3.Cross(_targetPos - _sourcePos, Const.V3_FWD).normalized;
+        float distX = _sourcePos.x - _targetPos.x;
+		return Vector2.Lerp(_sourcePos, _targetPos, 0.5f) + normal * Mathf.Pow(Mathf.Abs(distX) * 0.33f, 1.5f) * Mathf.Sign(distX);
 	}
 
 	private void OnGameEnd(bool value)
@@ -99,10 +98,10 @@ public class DragonBallCtrl : MonoBehaviour
         }
 		BaseGameController.inst.gameOver.Event -= OnGameEnd;
 		launched = false;
-		IPoolable component = GetComponent<IPoolable>();
-		if (component != null)
+		IPoolable poolObj = GetComponent<IPoolable>();
+		if (poolObj != null)
 		{
-			component.ReturnToPool();
+			poolObj.ReturnToPool();
 		}
 		else
 		{
@@ -138,8 +137,7 @@ public class DragonBallCtrl : MonoBehaviour
 
             Vector2 controlPoint = CalcMed(targPos, sourcePos);
 			dist += speed * Time.deltaTime;
-			Vector2 position = curve.GetPosition(sourcePos, controlPoint, targPos, dist / targetDist);
-            transform.position = position;
+			transform.position = curve.GetPosition(sourcePos, controlPoint, targPos, dist / targetDist);
 			return;
 		}
 		launched = false;

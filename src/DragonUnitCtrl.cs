@@ -163,8 +163,7 @@ public class DragonUnitCtrl : UnitController {
             spawnerId = spawnerIds,
             netId = netIds
         };
-        byte[] array = MessagePackSerializer.Serialize(evt);
-        netObj.SendEvent((int)CodeNames.RangeAtack, array);
+        netObj.SendEvent((int)CodeNames.RangeAtack, MessagePackSerializer.Serialize(evt));
     }
 
     private void RangeAtackEvt(RangeAtackEvtClass atackData) {
@@ -210,8 +209,8 @@ public class DragonUnitCtrl : UnitController {
     }
 
     private void ReloadedEvtSend() {
-        byte[] array = new byte[1];
-        netObj.SendEvent((int)CodeNames.DragonReloaded, array);
+        byte[] data = new byte[1];
+        netObj.SendEvent((int)CodeNames.DragonReloaded, data);
     }
 
     private void ReloadedEvt() {

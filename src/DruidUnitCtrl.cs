@@ -132,7 +132,7 @@ public class DruidUnitCtrl : UnitController
 
                 if (toHeal == null)
                 {
-                    float real = float.MaxValue;
+                    float minDist = float.MaxValue;
                     foreach (UnitController unitController in ally)
                     {
                         if (!unitController.IsActive())
@@ -141,10 +141,10 @@ public class DruidUnitCtrl : UnitController
                         Vector2 dif = unitController.transform.position - transform.position;
                         if (IsInRange(dif))
                         {
-                            float sMag = dif.magnitude;
-                            if (sMag < real && unitController != this && unitController.GetActHealthPercent() < .99f)
+                            float dist = dif.magnitude;
+                            if (dist < minDist && unitController != this && unitController.GetActHealthPercent() < .99f)
                             {
-                                real = sMag;
+                                minDist = dist;
                                 toHeal = unitController;
                             }
                         }
@@ -167,11 +167,10 @@ public class DruidUnitCtrl : UnitController
                     IDamagable unit = toHeal.GetComponent<IDamagable>();
                     if (unit != null)
                     {
-                        Transform targ = toHeal.transform;
 
                     
                     
-                        MakeHeal(targ, unit, Random.Range(actHealDamageMin, actHealDamageMax));
+                        MakeHeal(toHeal.transform, unit, Random.Range(actHealDamageMin, actHealDamageMax));
 
                         return;
                     }
@@ -202,8 +201,8 @@ public class DruidUnitCtrl : UnitController
 
     private bool IsInRange(Vector2 deltaPos)
     {
-        float f = .5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
-        return deltaPos.y < f;
+        float limitHeight = .5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
+        return deltaPos.y < limitHeight;
     }
 
     protected void MakeHeal(Transform target, IDamagable unit, float damage, bool net = false)
@@ -216,9 +215,9 @@ public class DruidUnitCtrl : UnitController
         attacks = true;
             
             
-        Vector2 delta = target.position;
+        Vector2 trgPos = target.position;
 
-        OrientTo(delta);
+        OrientTo(trgPos);
 
         
         

@@ -95,7 +95,7 @@ public class EyeUnitCtrl : UnitController
         {
             SetDirection(moveDirection > 0);
             unitAnim.Walk(1f);
-            velocity.x = actMoveSpeed * (float)moveDirection;
+            velocity.x = actMoveSpeed * moveDirection;
             velocity.y = actMoveSpeed * 2f * (flyHeight - transform.position.y) / flyHeight;
         }
         else
@@ -108,7 +108,7 @@ public class EyeUnitCtrl : UnitController
             if (tDis < atackSpeed * Time.deltaTime)
             {
                 SetUnitPos(targetPoint);
-                targetDamagable.Damage((float)Random.Range(actAtackDamageMin, actAtackDamageMax));
+                targetDamagable.Damage(Random.Range(actAtackDamageMin, actAtackDamageMax));
                 atackedEnemy = null;
                 targetDamagable = null;
                 Die();

@@ -63,16 +63,16 @@ public class GiantUnitCtrl : UnitController
             if (count > 0)
             {
                 IDamagable[] targets = new IDamagable[count];
-                bool find = false;
+                bool found = false;
                 for (int i = 0; i < count; i++)
                 {
                     targets[i] = hitsBuf[i].GetComponent<IDamagable>();
                     if (targets[i] != null)
-                        find = true;
+                        found = true;
                 }
                 atackedEnemy = targets[0];
 
-                if (find)
+                if (found)
                 {
                     SplashAtack(targets, Random.Range(actAtackDamageMin, actAtackDamageMax), actAtackRate);
 

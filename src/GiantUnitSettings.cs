@@ -37,6 +37,6 @@ public class GiantUnitSettings : UnitSettings
 
     public override void Apply(int t = -1, bool net = false)
     {
-        base.Apply(3, net);
+        base.Apply(SettingsType.giant, net);
     }
 }

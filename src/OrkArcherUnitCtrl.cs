@@ -43,29 +43,28 @@ public class OrkArcherUnitCtrl : UnitController
 		base.UpdateBehaviour();
 		if (canAttack && isLanded && !jumpPreparation)
 		{
-			int num = closeAttackCollider.OverlapCollider(hitFilter, hitsBuf);
-			if (num > 0)
+			if (closeAttackCollider.OverlapCollider(hitFilter, hitsBuf) > 0)
 			{
-				ICapturable component = hitsBuf[0].GetComponent<ICapturable>();
-				if (component != null && TryCapture(component))
+				ICapturable capturable = hitsBuf[0].GetComponent<ICapturable>();
+				if (capturable != null && TryCapture(capturable))
 				{
 					return;
 				}
-				IDamagable component2 = hitsBuf[0].GetComponent<IDamagable>();
-				if (component2 != null)
+				IDamagable damagable = hitsBuf[0].GetComponent<IDamagable>();
+				if (damagable != null)
 				{
-					Team team = component2.GetTeam();
-					if (team != enemy && component2.IsRepairable() && !lockUnit)
+					Team hitTeam = damagable.GetTeam();
+					if (hitTeam != enemy && damagable.IsRepairable() && !lockUnit)
 					{
 						(unitAnim as OrkArcherUnitAnim).ChangeAtackMode(true);
-						Heal(component2, Random.Range(actAtackDamageMin, actAtackDamageMax));
+						Heal(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
 						return;
 					}
-					if (team != this.team)
+					if (hitTeam != team)
 					{
-						atackedEnemy = component2;
+						atackedEnemy = damagable;
 						(unitAnim as OrkArcherUnitAnim).ChangeAtackMode(true);
-						Atack(component2, Random.Range(actAtackDamageMin, actAtackDamageMax));
+						Atack(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
 						return;
 					}
 				}
@@ -77,8 +76,8 @@ public class OrkArcherUnitCtrl : UnitController
 			atackedEnemy = GetRangeTarget(atackedEnemy);
 			if (atackedEnemy != null)
 			{
-				Transform comp = atackedEnemy.GetComp<Transform>();
-				RangeAtack(comp, atackedEnemy, Random.Range(actRangeDamageMin, actRangeDamageMax));
+				Transform target = atackedEnemy.GetComp<Transform>();
+				RangeAtack(target, atackedEnemy, Random.Range(actRangeDamageMin, actRangeDamageMax));
 				return;
 			}
 			else
@@ -106,73 +105,73 @@ public class OrkArcherUnitCtrl : UnitController
 
 	private bool IsInRange(Vector2 deltaPos)
 	{
-		float num = 0.5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
-		return deltaPos.y < num;
+		float limitHeight = 0.5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
+		return deltaPos.y < limitHeight;
 	}
 
     private IDamagable GetRangeTarget(IDamagable prevTarget)
 	{
 		List<UnitController> units = enemy.units;
-		UnitController unitController = null;
+		UnitController target = null;
 		IDamagable damagable = null;
 		if (units.Count > 0)
 		{
-			UnitController unitController2 = null;
+			UnitController prevUnit = null;
 			if (prevTarget != null)
 			{
-				unitController2 = prevTarget.GetComp<UnitController>();
+				prevUnit = prevTarget.GetComp<UnitController>();
 			}
-			if (unitController2 != null)
+			if (prevUnit != null)
 			{
-				if (unitController2.team == enemy && unitController2.IsActive())
+				if (prevUnit.team == enemy && prevUnit.IsActive())
 				{
-					Vector2 deltaPos = unitController2.transform.position - base.transform.position;
+					Vector2 deltaPos = prevUnit.transform.position - base.transform.position;
 					if (IsInRange(deltaPos))
 					{
-						unitController = unitController2;
+						target = prevUnit;
 					}
 					else
 					{
-						unitController2 = null;
+						prevUnit = null;
 					}
 				}
 				else
 				{
-					unitController2 = null;
+					prevUnit = null;
 				}
 			}
-			if (unitController == null)
+			if (target == null)
 			{
-				float num = float.MaxValue;
+				float minDist = float.MaxValue;
 				foreach (UnitController unit in units)
 				{
 					if (!unit.IsActive())
 					{
 						continue;
 					}
-					Vector2 vector = unit.transform.position - base.transform.position;
-					if (IsInRange(vector))
+					Vector2 deltaPos = unit.transform.position - base.transform.position;
+					if (IsInRange(deltaPos))
 					{
-						float magnitude = vector.magnitude;
-						if (magnitude < num)
+						float magnitude = deltaPos.magnitude;
+						if (magnitude < minDist)
 						{
 							if (unit.settings.flying)
 							{
 								magnitude /= 10f;
 							}
-							num = magnitude;
-							unitController = unit;
+							minDist = magnitude;
+							target = unit;
 						}
 					}
 				}
 			}
 		}
-		if (unitController == null)
+		if (target == null)
 		{
 			if (enemy.tower.canBeDamagedDistantly)
 			{
-				Vector2 deltaPos2 = enemy.tower.transform.position - base.transform.position;
-				if (IsInRange(deltaPos2))
+				Vector2 deltaPos = enemy.tower.transform.position - base.transform.position;
+				if (IsInRange(deltaPos))
 				{
 					damagable = enemy.tower;
 				}
@@ -180,7 +179,7 @@ public class OrkArcherUnitCtrl : UnitController
 		}
 		else
 		{
-			damagable = unitController;
+			damagable = target;
 		}
 		return damagable;
 	}
@@ -200,8 +199,7 @@ public class OrkArcherUnitCtrl : UnitController
 		}
 		reloading = true;
 		attacks = true;
-		Vector2 vector = target.position;
-		OrientTo(vector);
+		OrientTo(target.position);
 		if (!net)
 		{
 			canAttack = false;
@@ -224,20 +222,20 @@ public class OrkArcherUnitCtrl : UnitController
 
 	private void RangeAtackEvtSend(IDamagable unit, float damage)
 	{
-		GameObject gameObject = unit.GetGameObject();
-		NetObject component = gameObject.GetComponent<NetObject>();
-		if (component != null)
+		GameObject go = unit.GetGameObject();
+		NetObject hitNetObj = go.GetComponent<NetObject>();
+		if (hitNetObj != null)
 		{
 			ArcherAtackEvtClass archerAtackEvtClass = new ArcherAtackEvtClass();
 			archerAtackEvtClass.dmg = damage;
-			archerAtackEvtClass.spawnerId = component.spawnerKey;
-			archerAtackEvtClass.netId = component.id;
+			archerAtackEvtClass.spawnerId = hitNetObj.spawnerKey;
+			archerAtackEvtClass.netId = hitNetObj.id;
 			byte[] bytes = MessagePackSerializer.Serialize(archerAtackEvtClass);
-			netObj.SendEvent(20, bytes);
+			netObj.SendEvent((int)ArcherNetEvents.RangeAtackEvt, bytes);
 		}
 		else
 		{
-			Debug.LogError("Object " + gameObject.name + " not contain netObject");
+			Debug.LogError("Object " + go.name + " not contain netObject");
 		}
 	}
 
@@ -246,8 +244,8 @@ public class OrkArcherUnitCtrl : UnitController
 		NetObject rtObject = SparksNet.rt.GetRtObject(atackData.spawnerId, atackData.netId);
 		if (rtObject != null)
 		{
-			IDamagable component = rtObject.GetComponent<IDamagable>();
-			RangeAtack(rtObject.transform, component, atackData.dmg, true);
+			IDamagable unit = rtObject.GetComponent<IDamagable>();
+			RangeAtack(rtObject.transform, unit, atackData.dmg, true);
 		}
 		else
 		{
@@ -258,7 +256,7 @@ public class OrkArcherUnitCtrl : UnitController
 	private void ReloadedEvtSend()
 	{
 		byte[] netData = new byte[1];
-		netObj.SendEvent(21, netData);
+		netObj.SendEvent((int)ArcherNetEvents.Reloaded, netData);
 	}
 
 	private void ReloadedEvt()
@@ -305,13 +303,13 @@ public class OrkArcherUnitCtrl : UnitController
 	{
 		switch (evtIndex)
 		{
-		case 20:
+		case (int)ArcherNetEvents.RangeAtackEvt:
 		{
 			ArcherAtackEvtClass atackData = MessagePackSerializer.Deserialize<ArcherAtackEvtClass>(evtData);
 			RangeAtackEvt(atackData);
 			break;
 		}
-		case 21:
+		case (int)ArcherNetEvents.Reloaded:
 			ReloadedEvt();
 			break;
 		default:

@@ -60,16 +60,14 @@ public class OrkSoldierUnitCtrl : UnitController
                 }
             }
 
-            var targPos = enemy.GetTarget().position;
-            OrientTo((Vector2)targPos);
+            OrientTo(enemy.GetTarget().position);
         }
     }
 
     private void BodyType(bool val)
     {
-        bool t = true;
         bodyCollider[0].enabled = !val;
-        bodyCollider[1].enabled = (val == t);
+        bodyCollider[1].enabled = val;
     }
 
     private IEnumerator IgnoreCollisionFix()

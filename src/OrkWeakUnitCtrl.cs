@@ -57,8 +57,7 @@ public class OrkWeakUnitCtrl : UnitController
                 }
             }
 
-            var targPos = enemy.GetTarget().position;
-            OrientTo((Vector2)targPos);
+            OrientTo(enemy.GetTarget().position);
         }
     }
 

@@ -16,16 +16,16 @@ public class PartFxPlayer : MonoBehaviour
 
     void Update()
     {
-        bool flag = false;
+        bool anyPlaying = false;
         foreach (var system in systems)
         {
             if (system.isPlaying)
             {
-                flag = true;
+                anyPlaying = true;
                 break;
             }
         }
-        if (!flag)
+        if (!anyPlaying)
         {
             IPoolable poolable = GetComponent<IPoolable>();
             if (poolable != null)

@@ -82,9 +82,9 @@ public class ShamanUnitCtrl : UnitController
                 {
                     if (prevHealedAlly.team == team && prevHealedAlly.IsActive())
                     {
-                        Vector2 pred = prevHealedAlly.transform.position - transform.position;
-                        var potRange = 0.5f * pred.x * pred.x * rangeParabola.x + rangeParabola.y;
-                        if (pred.y < potRange && prevHealedAlly.GetActHealthPercent() < 0.99f)
+                        Vector2 deltaPos = prevHealedAlly.transform.position - transform.position;
+                        var potRange = 0.5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
+                        if (deltaPos.y < potRange && prevHealedAlly.GetActHealthPercent() < 0.99f)
                             targHeal = prevHealedAlly;
                         else
                             prevHealedAlly = null;
@@ -133,7 +133,7 @@ public class ShamanUnitCtrl : UnitController
                 if (netObj != null)
                     ReloadedEvtSend();
                 reloading = false;
-                OrientTo((Vector2)enemy.GetTarget().position);
+                OrientTo(enemy.GetTarget().position);
             }
         }
     }
@@ -141,7 +141,7 @@ public class ShamanUnitCtrl : UnitController
     protected override void AtackReloaded()
     {
         reloadedFixer = true;
-        OrientTo((Vector2)enemy.GetTarget().position);
+        OrientTo(enemy.GetTarget().position);
         base.AtackReloaded();
     }
 
@@ -164,8 +164,7 @@ public class ShamanUnitCtrl : UnitController
         }
         reloading = true;
         attacks = true;
-        var dir = (Vector2)target.position;
-        OrientTo(dir);
+        OrientTo(target.position);
         if (!net)
         {
             canAttack = false;
@@ -184,7 +183,7 @@ public class ShamanUnitCtrl : UnitController
                     magic = null;
                 }
                 if (!lockUnit)
-                    OrientTo((Vector2)enemy.GetTarget().position);
+                    OrientTo(enemy.GetTarget().position);
             },
             () =>
             {
@@ -197,7 +196,7 @@ public class ShamanUnitCtrl : UnitController
     {
         if (magic != null)
         {
-            magic.transform.position = (Vector3)((ShamanUnitAnim)unitAnim).GetMagicPosition();
+            magic.transform.position = ((ShamanUnitAnim)unitAnim).GetMagicPosition();
         }
     }
 
@@ -263,7 +262,7 @@ public class ShamanUnitCtrl : UnitController
     {
         reloadedFixer = true;
         reloading = false;
-        OrientTo((Vector2)enemy.GetTarget().position);
+        OrientTo(enemy.GetTarget().position);
     }
 
     #endregion

@@ -44,26 +44,26 @@ public class SoldierUnitCtrl : UnitController
 
             if (attackCollider.OverlapCollider(hitFilter, hitsBuf) > 0)
             {
-                ICapturable capti = hitsBuf[0].GetComponent<ICapturable>();
-                if (capti != null && TryCapture(capti))
+                ICapturable capturable = hitsBuf[0].GetComponent<ICapturable>();
+                if (capturable != null && TryCapture(capturable))
                     return;
 
-                IDamagable dama = hitsBuf[0].GetComponent<IDamagable>();
-                if (dama != null)
+                IDamagable damagable = hitsBuf[0].GetComponent<IDamagable>();
+                if (damagable != null)
                 {
-                    Team hitTeam = dama.GetTeam();
+                    Team hitTeam = damagable.GetTeam();
                 
-                    if (hitTeam != enemy && dama.IsRepairable() && !lockUnit)
+                    if (hitTeam != enemy && damagable.IsRepairable() && !lockUnit)
                     {
                         (unitAnim as UnitAnimation.SoldierUnitAnim).ChangeAtackMode(true);
-                        Heal(dama, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                        Heal(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
                         return;
                     }
                     if (hitTeam != team)
                     {
-                        atackedEnemy = dama;
+                        atackedEnemy = damagable;
                         (unitAnim as UnitAnimation.SoldierUnitAnim).ChangeAtackMode(true);
-                        Atack(dama, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                        Atack(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
                         return;
                     }
                 }

@@ -5,6 +5,6 @@ public class SoldierUnitSettings : UnitSettings
 {
     public override void Apply(int t = -1, bool net = false)
     {
-        base.Apply(4, net);
+        base.Apply(SettingsType.soldier, net);
     }
 }

@@ -66,10 +66,9 @@ public class StoneCtrl : MonoBehaviour
 
 	public static Vector2 CalcMed(Vector2 _targetPos, Vector2 _sourcePos)
 	{
-		Vector2 normalized = Vector3.Cross(_targetPos - _sourcePos, Const.V3_FWD).normalized;
-        float num = _sourcePos.x - _targetPos.x;
-		Vector2 result = Vector2.Lerp(_sourcePos, _targetPos, 0.5f) + normalized * Mathf.Pow(Mathf.Abs(num) * 0.33f, 1.5f) * Mathf.Sign(num);
-        return result;
+		Vector2 normal = Vector3.Cross(_targetPos - _sourcePos, Const.V3_FWD).normalized;
+        float distX = _sourcePos.x - _targetPos.x;
+		return Vector2.Lerp(_sourcePos, _targetPos, 0.5f) + normal * Mathf.Pow(Mathf.Abs(distX) * 0.33f, 1.5f) * Mathf.Sign(distX);
 	}
 
 	private void Destroy()
@@ -80,10 +79,10 @@ public class StoneCtrl : MonoBehaviour
         }
 		BaseGameController.inst.gameOver.Event -= OnGameEnd;
 		launched = false;
-		IPoolable component = GetComponent<IPoolable>();
-		if (component != null)
+		IPoolable poolable = GetComponent<IPoolable>();
+		if (poolable != null)
 		{
-			component.ReturnToPool();
+			poolable.ReturnToPool();
 		}
 		else
 		{

@@ -59,9 +59,9 @@ public class TowerController : BaseTower
 	{
 		if (colorSlot.Length > 0)
 		{
-			foreach (string eColol in colorSlot)
+			foreach (string slot in colorSlot)
 			{
-				flagSkeleton.skeleton.FindSlot(eColol).SetColor(color);
+				flagSkeleton.skeleton.FindSlot(slot).SetColor(color);
 			}
 		}
 		Sprite newPict = BaseGameController.inst.flagsPictures.GetPict(flagTexture);

@@ -203,17 +203,17 @@ public class UnitController : MonoBehaviour, IDamagable
     IEnumerator JumpToPointUpdate(Vector2 targetPos)
     {
         float heignt = targetPos.y - transform.position.y;
-        float weight = Mathf.Abs(targetPos.x - transform.position.x);
+        float width = Mathf.Abs(targetPos.x - transform.position.x);
         SplineCurve curve = new SplineCurve();
 
         Vector2[] curvePoints = new Vector2[4];
         curvePoints[0] = transform.position;
 
         curvePoints[1] = transform.position;
-        curvePoints[1].y += heignt > 0 ? heignt + 0.5f : weight + 0.5f;
+        curvePoints[1].y += heignt > 0 ? heignt + 0.5f : width + 0.5f;
 
         curvePoints[2] = targetPos;
-        curvePoints[2].y += heignt > 0 ? weight + 0.5f : -heignt + 0.5f;
+        curvePoints[2].y += heignt > 0 ? width + 0.5f : -heignt + 0.5f;
 
         curvePoints[3] = targetPos;
         curve.SetControlPoints(curvePoints);

@@ -36,19 +36,19 @@ public class WeakUnitCtrl : UnitController
                 if (capturable != null && TryCapture(capturable, false))
                     return;
 
-                var damage = hitsBuf[0].GetComponent<IDamagable>();
-                if (damage != null)
+                var damagable = hitsBuf[0].GetComponent<IDamagable>();
+                if (damagable != null)
                 {
-                    var team = damage.GetTeam();
-                    if (team != enemy && damage.IsRepairable() && !lockUnit)
+                    var team = damagable.GetTeam();
+                    if (team != enemy && damagable.IsRepairable() && !lockUnit)
                     {
-                        Heal(damage, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                        Heal(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
                         return;
                     }
                     if (team != this.team)
                     {
-                        atackedEnemy = damage;
-                        Atack(damage, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                        atackedEnemy = damagable;
+                        Atack(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
                         return;
                     }
                 }

@@ -85,18 +85,18 @@ public class WizardAirMagicCtrl : MonoBehaviour
         {
             if (units[i] != null)
             {
-                Vector2 size = units[i].GetComp<Collider2D>().bounds.center;
+                Vector2 center = units[i].GetComp<Collider2D>().bounds.center;
 
                 //Lighning to mesh
                 units[i].OnDeadEvtUnReg(TargetLost);
                 units[i].Damage(damage[i]);
 
-                points[i + 1] = size;
-                meshLocalPoints[i + 2] = size - points[0];
+                points[i + 1] = center;
+                meshLocalPoints[i + 2] = center - points[0];
 
                 //Magic Spark
                 PartFxPlayer fx = fxPool.inst.GetObject(effectFx).GetComp<PartFxPlayer>();
-                fx.transform.position = size;
+                fx.transform.position = center;
                 fx.Play();
             }
         }

@@ -48,19 +48,19 @@ public class WizardAirUnitCtrl : UnitController
             if (capturable != null && TryCapture(capturable, false))
                 return;
 
-            var damage = hitsBuf[0].GetComponent<IDamagable>();
-            if (damage != null)
+            var damagable = hitsBuf[0].GetComponent<IDamagable>();
+            if (damagable != null)
             {
-                var team = damage.GetTeam();
-                if (team != enemy && damage.IsRepairable() && !lockUnit)
+                var team = damagable.GetTeam();
+                if (team != enemy && damagable.IsRepairable() && !lockUnit)
                 {
-                    Heal(damage, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                    Heal(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
                     return;
                 }
                 if (team != this.team)
                 {
-                    atackedEnemy = damage;
-                    Atack(damage, Random.Range(actAtackDamageMin, actAtackDamageMax));
+                    atackedEnemy = damagable;
+                    Atack(damagable, Random.Range(actAtackDamageMin, actAtackDamageMax));
                     return;
                 }
             }
@@ -270,7 +270,7 @@ public class WizardAirUnitCtrl : UnitController
 
     private void RangeAtackEvtSend(List<IDamagable> units, List<float> damage)
     {
-        string[] id = new string[units.Count];
+        string[] spawnerId = new string[units.Count];
         string[] netId = new string[units.Count];
         float[] dmg = new float[units.Count];
         for (int i = 0; i < units.Count; i++)
@@ -278,7 +278,7 @@ public class WizardAirUnitCtrl : UnitController
             var netItem = units[i].GetComp<NetObject>();
             if (netItem != null)
             {
-                id[i] = netItem.spawnerKey;
+                spawnerId[i] = netItem.spawnerKey;
                 netId[i] = netItem.id;
                 dmg[i] = damage[i];
             }
@@ -291,7 +291,7 @@ public class WizardAirUnitCtrl : UnitController
         var healEvt = new WizardAirHealEvtClass()
         {
             dmg = dmg,
-            spawnerId = id,
+            spawnerId = spawnerId,
             netId = netId
         };
         netObj.SendEvent((int)EvtType.RangeAtack, MessagePackSerializer.Serialize(healEvt), false);

@@ -106,11 +106,11 @@ public class WizardFireMagicCtrl : MonoBehaviour
             var damaging = 0.5f;
             if (damaging > 0)
             {
-                var us = unit.GetComponent<IDamagable>();
-                if (us == targetUnit)
+                var damagable = unit.GetComponent<IDamagable>();
+                if (damagable == targetUnit)
                     damaging = 1f;
-                if (us != null)
-                    us.Damage(damaging * damage);
+                if (damagable != null)
+                    damagable.Damage(damaging * damage);
             }
         }
 

@@ -271,7 +271,7 @@ public class WizardFireUnitCtrl : UnitController
 
 			byte[] buf = MessagePackSerializer.Serialize(evtDat);
 
-			netObj.SendEvent(20, buf, false);
+			netObj.SendEvent((int)EvtType.RangeAtack, buf, false);
 		}
 		else
 		{
@@ -296,7 +296,7 @@ public class WizardFireUnitCtrl : UnitController
 	void ReloadedEvtSend()
 	{
 		byte[] buf = new byte[1];
-		netObj.SendEvent(21, buf, false);
+		netObj.SendEvent((int)EvtType.Reloaded, buf, false);
 	}
 	void ReloadedEvt()
 	{
@@ -366,12 +366,12 @@ public class WizardFireUnitCtrl : UnitController
 	{
 		switch (evtIndex)
 		{
-			case 20: {//ReceiveAtack
+			case (int)EvtType.RangeAtack: {//ReceiveAtack
 					 WizardFireHealEvtClass healData = MessagePackSerializer.Deserialize<WizardFireHealEvtClass>(evtData);
 					RangeAtackEvt(healData);
 			}
 			break;
-			case 21: {
+			case (int)EvtType.Reloaded: {
 				ReloadedEvt();
 			}
 			break;

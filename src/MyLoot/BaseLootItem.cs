@@ -33,10 +33,10 @@ namespace MyLoot
         {
             count = 0;
             applied = false;
-            IPoolable pool = GetComponent<IPoolable>();
-            if (pool != null)
+            IPoolable poolable = GetComponent<IPoolable>();
+            if (poolable != null)
             {
-                pool.ReturnToPool();
+                poolable.ReturnToPool();
             }
             else
             {

@@ -46,9 +46,9 @@ namespace UnitAnimation {
 			base.Die(callback);
 			var go = totemPool.inst.GetObject(deathFxKey).GetGameObject();
 			go.transform.position = transform.position;
-			var dp = go.GetComponent<OrksTotem>();
-			dp.Init(0, controller.direction);
-			dp.Play();
+			var totem = go.GetComponent<OrksTotem>();
+			totem.Init(0, controller.direction);
+			totem.Play();
 
 			DeathCallback();
 		}

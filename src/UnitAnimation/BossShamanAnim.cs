@@ -132,16 +132,16 @@ namespace UnitAnimation
 		public override void TakeDamage()
 		{
 			base.TakeDamage();
-			bool otherPlayed = true;
+			bool noDmgPlaying = true;
             for (int i = 0; i < dmgHashs.Length; i++)
             {
                 if (animator.GetBool(dmgHashs[i]))
                 {
-					otherPlayed = false;
+					noDmgPlaying = false;
 					break;
 				}
 			}
-            if (otherPlayed)
+            if (noDmgPlaying)
             {
 				animator.SetBool(dmgHashs[UnityEngine.Random.Range(0, dmgHashs.Length)], true);
 			}

@@ -109,11 +109,11 @@ namespace UnitAnimation {
         public override void Die(System.Action callback) {
             base.Die(callback);
             targetColl = null;
-            GameObject totem = fxPool.inst.GetObject(deathFxKey).GetGameObject();
-            totem.transform.position = transform.position;
-            OrksTotem Ototem = totem.GetComponent<OrksTotem>();
-            Ototem.Init(0, controller.direction);
-            Ototem.Play();
+            GameObject totemGO = fxPool.inst.GetObject(deathFxKey).GetGameObject();
+            totemGO.transform.position = transform.position;
+            OrksTotem totem = totemGO.GetComponent<OrksTotem>();
+            totem.Init(0, controller.direction);
+            totem.Play();
             DeathCallback();
         }
 

@@ -127,15 +127,15 @@ public class LancerUnitCtrl : UnitController {
 
   bool IsInRange(Vector2 deltaPos) {
     // Попадание в прямоугольную дуальняя атаку
-    float yFloat = 0.5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
-    return deltaPos.y < yFloat;
+    float curveY = 0.5f * deltaPos.x * deltaPos.x * rangeParabola.x + rangeParabola.y;
+    return deltaPos.y < curveY;
   }
 
   IDamagable GetRangeTarget(IDamagable prevTarget) {
     // Прицел для лучейого дальнего удара
     List<UnitController> targets = enemy.units; // Прверяемые цели
     UnitController targetUnit = null;
-    IDamagable targetTower = null;
+    IDamagable target = null;
     if (targets.Count > 0) {
       UnitController prevTargetUnit = null;
       if (prevTarget != null) {
@@ -183,14 +183,14 @@ public class LancerUnitCtrl : UnitController {
       if (enemy.tower.canBeDamagedDistantly) {
         var deltaPos = (Vector2)enemy.tower.transform.position - (Vector2)transform.position;
         if (IsInRange(deltaPos)) {
-          targetTower = enemy.tower;
+          target = enemy.tower;
         }
       }
     } else {
-      targetTower = targetUnit;
+      target = targetUnit;
     }
 
-    return targetTower;
+    return target;
   }
 
   protected override void AtackReloaded() {
@@ -273,7 +273,7 @@ public class LancerUnitCtrl : UnitController {
       netId = netId
     };
     var bin = MessagePackSerializer.Serialize(evt);
-    this.netObj.SendEvent(22, bin);
+    this.netObj.SendEvent((int)UnitEvents.lanceAtack, bin);
   }
 
   void AtackLanceEvt(LanceAtackEvtClass atackData) {
@@ -328,7 +328,7 @@ public class LancerUnitCtrl : UnitController {
       // Нанесения урона
       attacks = false;
       var lance = projectilePool.inst.GetObject("Lance").GetComp<LanceCtrl>();
-      lance.Launch((Vector2)(unitAnim as LancerUnitAnim).GetLancePosition(), unit, damage, settings.level);
+      lance.Launch((unitAnim as LancerUnitAnim).GetLancePosition(), unit, damage, settings.level);
       if (!lockUnit) {
         OrientTo(enemy.GetTarget().position);
       }
@@ -346,7 +346,7 @@ public class LancerUnitCtrl : UnitController {
         netId = netObj.id
       };
       var bin = MessagePackSerializer.Serialize(evt);
-      this.netObj.SendEvent(20, bin);
+      this.netObj.SendEvent((int)UnitEvents.rangeAtack, bin);
     } else {
       Debug.LogError("Object " + obj.name + " not contain netObject");
     }
@@ -366,7 +366,7 @@ public class LancerUnitCtrl : UnitController {
   void ReloadedEvtSend() {
     // Рассылка события перезарядки
     var bin = new byte[1];
-    netObj.SendEvent(21, bin);
+    netObj.SendEvent((int)UnitEvents.reloaded, bin);
   }
 
   void ReloadedEvt() {

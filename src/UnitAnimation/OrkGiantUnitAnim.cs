@@ -51,11 +51,11 @@ namespace UnitAnimation {
 
         public override void Die(System.Action callback) {
             base.Die(callback);
-            GameObject totem = fxPool.inst.GetObject(deathFxKey).GetGameObject();
-            totem.transform.position = transform.position;
-            OrksTotem Ototem = totem.GetComponent<OrksTotem>();
-            Ototem.Init(2, controller.direction);
-            Ototem.Play();
+            GameObject totemGO = fxPool.inst.GetObject(deathFxKey).GetGameObject();
+            totemGO.transform.position = transform.position;
+            OrksTotem totem = totemGO.GetComponent<OrksTotem>();
+            totem.Init(2, controller.direction);
+            totem.Play();
             DeathCallback();
         }
 

@@ -20,7 +20,7 @@ namespace UnitAnimation
 
         public Vector2 GetMagicPosition()
         {
-            return (Vector2)magicBone.GetWorldPosition(transform);
+            return magicBone.GetWorldPosition(transform);
         }
 
         public void MagicAtack(Transform target, System.Action callback, System.Action _magicCallback)
