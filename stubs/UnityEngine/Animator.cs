@@ -47,7 +47,7 @@ namespace UnityEngine
             }
         }
 
-        // What a run may print: the clip playing now and its time in seconds.
+        // What a run may print: the clip playing now.
         public string currentClipName => clip != null ? clip.name : null;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value)

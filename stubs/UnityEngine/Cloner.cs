@@ -64,7 +64,7 @@ namespace UnityEngine
             if (rotation != null)
                 t.rotation = rotation.Value;
             Engine.HierarchyChanged(clone);
-            return comp != null ? (Object)map[comp] : clone;
+            return comp != null ? map[comp] : clone;
         }
 
         static GameObject CloneObject(GameObject source, Dictionary<Object, Object> map, List<Component> sources, List<Component> created)

@@ -220,34 +220,34 @@ namespace UnityEngine
                 Debug.LogException(e);
                 return;
             }
-            object y = co.routine.Current;
-            co.waitingFor = y;
+            object yielded = co.routine.Current;
+            co.waitingFor = yielded;
             co.yieldFrame = Time.frameCount;
             co.yieldedAtEnd = inEndOfFrame;
-            WaitForSeconds ws = y as WaitForSeconds;
+            WaitForSeconds ws = yielded as WaitForSeconds;
             if (ws != null)
                 co.resumeAt = Time.time + ws.seconds;
-            CustomYieldInstruction custom = y as CustomYieldInstruction;
+            CustomYieldInstruction custom = yielded as CustomYieldInstruction;
             if (custom != null)
                 custom.MoveNext();
-            IEnumerator nested = y as IEnumerator;
+            IEnumerator nested = yielded as IEnumerator;
             if (nested != null && custom == null)
                 co.waitingFor = StartCoroutine(co.owner, nested);
         }
 
         static bool Ready(Coroutine co, bool endOfFrame)
         {
-            object y = co.waitingFor;
-            if (y is WaitForEndOfFrame)
+            object waitingFor = co.waitingFor;
+            if (waitingFor is WaitForEndOfFrame)
                 return endOfFrame && (!co.yieldedAtEnd || co.yieldFrame < Time.frameCount);
             if (endOfFrame || co.yieldFrame >= Time.frameCount)
                 return false;
-            if (y is WaitForSeconds)
+            if (waitingFor is WaitForSeconds)
                 return Time.time >= co.resumeAt;
-            CustomYieldInstruction custom = y as CustomYieldInstruction;
+            CustomYieldInstruction custom = waitingFor as CustomYieldInstruction;
             if (custom != null)
                 return !custom.keepWaiting;
-            Coroutine other = y as Coroutine;
+            Coroutine other = waitingFor as Coroutine;
             return other == null || other.done;
         }
 
@@ -389,7 +389,7 @@ namespace UnityEngine
         // Builds objects outside a scene load with the same deferral: fields are set before Awake runs.
         public static void Build(Action builder)
         {
-            bool was = loading;
+            bool wasLoading = loading;
             loading = true;
             try
             {
@@ -397,9 +397,9 @@ namespace UnityEngine
             }
             finally
             {
-                loading = was;
+                loading = wasLoading;
             }
-            if (!was)
+            if (!wasLoading)
                 WakeAll();
         }
 
