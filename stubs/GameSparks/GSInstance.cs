@@ -17,7 +17,7 @@ namespace GameSparks.Core
         readonly Dictionary<string, Action<GSData>> pending = new Dictionary<string, Action<GSData>>();
         TcpClient client;
         StreamWriter writer;
-        int nextRequest;
+        int requestCount;
 
         public bool Available { get; private set; }
         public event Action<bool> GameSparksAvailable;
@@ -66,7 +66,7 @@ namespace GameSparks.Core
 
         internal void Send(Dictionary<string, object> request, Action<GSData> callback)
         {
-            string id = (++nextRequest).ToString();
+            string id = (++requestCount).ToString();
             request["requestId"] = id;
             if (client != null)
             {
