@@ -188,13 +188,13 @@ public static class Actions
         Battle b = BattleScene.current;
         if (b == null || b.gc == null || b.gc.myTeam == null)
             return;
-        Team me = b.gc.myTeam, ai = b.gc.enemyTeam;
+        Team me = b.gc.myTeam, enemy = b.gc.enemyTeam;
         Catapult cat = me.tower.catapult;
         Vector3 cam = Camera.main.transform.position;
         Print(string.Format(ci, "[{0,7:0.00}s] t={1:0.0} x{19:0.#} energy {2:0}/{3:0} | you {4}| enemy {5}| towers {6:0}/{7:0} {8:0}/{9:0} | coins {10}:{11} (spawned {12}, at towers {16}:{17}) | shots {18} | catapult {13} | cam {14:0.0},{15:0.0} size {20:0.00}",
-            Time.unscaledTime, Time.time, me.energy, me.actMaxEnergy, Units(me), Units(ai), me.tower.actHealth, me.tower.settings.health,
-            ai.tower.actHealth, ai.tower.settings.health, me.collectedCoinsValue, ai.collectedCoinsValue, b.coins[0].spawnNum + b.coins[1].spawnNum,
-            cat.launching ? "firing" : cat.actCooldown > 0 ? cat.actCooldown.ToString("0.0", ci) + "s" : cat.payload != null ? "loaded" : "empty", cam.x, cam.y, Sign(me), Sign(ai), Shots(b), Time.timeScale,
+            Time.unscaledTime, Time.time, me.energy, me.actMaxEnergy, Units(me), Units(enemy), me.tower.actHealth, me.tower.settings.health,
+            enemy.tower.actHealth, enemy.tower.settings.health, me.collectedCoinsValue, enemy.collectedCoinsValue, b.coins[0].spawnNum + b.coins[1].spawnNum,
+            cat.launching ? "firing" : cat.actCooldown > 0 ? cat.actCooldown.ToString("0.0", ci) + "s" : cat.payload != null ? "loaded" : "empty", cam.x, cam.y, Sign(me), Sign(enemy), Shots(b), Time.timeScale,
             Camera.main.orthographicSize));
     }
 
