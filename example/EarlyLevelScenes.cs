@@ -12,7 +12,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Assets;
 
-public static class LevelScenes1
+public static class EarlyLevelScenes
 {
     public const int Obstacle = 20;
     public static Button posterNext;

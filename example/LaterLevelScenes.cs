@@ -1,5 +1,5 @@
 // The level scenes "Lvl7", "Lvl8" and "Lvl10".."Lvl20" (there is no level 9): each is the battle scene run by the
-// level's controller (LevelScenes1.Level) plus the level's own objects and assets: the bosses and their settings,
+// level's controller (EarlyLevelScenes.Level) plus the level's own objects and assets: the bosses and their settings,
 // the shaman's eyes, the escort wizard with its place and jump sensor, the dragon, posters, collectibles and the
 // lava of level 19. Bosses, eyes, the dragon, the wizard, collectibles and lava burns print as they happen.
 using System;
@@ -12,7 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static Assets;
 
-public static class LevelScenes2
+public static class LaterLevelScenes
 {
     static readonly string[] humans = { "Tower", "Weak", "Soldier", "Archer", "Giant", "Druid" };
     static readonly string[] orks = { "OrkTower", "OrkWeak", "OrkSoldier" };
@@ -37,8 +37,8 @@ public static class LevelScenes2
     // The level's battle with the enemy's general AI and the printer of the level's events.
     static Battle Level<T>(string name, params string[] enemy) where T : BaseGameController
     {
-        Battle b = LevelScenes1.Level<T>(name, humans, enemy.Length > 0 ? enemy : orks);
-        Set(b.gc, "ai", LevelScenes1.Ai(b));
+        Battle b = EarlyLevelScenes.Level<T>(name, humans, enemy.Length > 0 ? enemy : orks);
+        Set(b.gc, "ai", EarlyLevelScenes.Ai(b));
         b.gc.gameObject.AddComponent<LevelEvents>();
         return b;
     }
@@ -153,7 +153,7 @@ public static class LevelScenes2
     public static void Lvl14()
     {
         Battle b = Level<Lvl14Controller>("Lvl14");
-        Box(Go("Rail", null, 12f, 1.5f), 0.3f, 1.5f, 0f, 0.75f, false).gameObject.layer = LevelScenes1.Obstacle;
+        Box(Go("Rail", null, 12f, 1.5f), 0.3f, 1.5f, 0f, 0.75f, false).gameObject.layer = EarlyLevelScenes.Obstacle;
         UnitController eye = b.assets.Unit("Orks", "BossShamanEye", typeof(UnitSettings), typeof(EyeUnitCtrl), typeof(EyeUnitAnim), 0.5f, 0.5f,
             "Atack:HitSound", null, Stats(12, 8, 12, 1, 1.5f, 0, "flying", true, "canJump", false),
             new object[] { "layer", Units1, "flyHeight", 4.8f, "atackRad", 5f, "atackSpeed", 6f, "groundSensor", null }, null);
@@ -234,7 +234,7 @@ public class LevelEvents : MonoBehaviour
     {
         foreach (Button next in posters)
             if (next.isActiveAndEnabled)
-                LevelScenes1.posterNext = next;
+                EarlyLevelScenes.posterNext = next;
         BaseGameController gc = BaseGameController.inst;
         if (gc == null || gc.myTeam == null)
             return;

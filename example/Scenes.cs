@@ -7,8 +7,8 @@ public static class Scenes
     {
         MenuScene.Register();
         Engine.RegisterScene("battle", BattleScene.Build);
-        LevelScenes1.Register();
-        LevelScenes2.Register();
+        EarlyLevelScenes.Register();
+        LaterLevelScenes.Register();
         NetworkScene.Register();
         DevScenes.Register();
     }

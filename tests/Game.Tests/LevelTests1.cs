@@ -41,7 +41,7 @@ public class LevelTests1
     [Fact]
     public void BogeyRegeneratesHalfAsFastOnceTheSoldierAttacksAndItsFallIsTheWin()
     {
-        Battle b = Start(LevelScenes1.Lvl1);
+        Battle b = Start(EarlyLevelScenes.Lvl1);
         BogeyTower bogey = (BogeyTower)b.gc.enemyTeam.tower;
         bogey.Damage(50f);
         Engine.RunSeconds(1f);
@@ -61,7 +61,7 @@ public class LevelTests1
     [Fact]
     public void Level2EnemyTowerStartsAtATenthAndItsFallIsTheWin()
     {
-        Battle b = Start(LevelScenes1.Lvl2);
+        Battle b = Start(EarlyLevelScenes.Lvl2);
         BaseTower tower = b.gc.enemyTeam.tower;
         Assert.Equal(tower.settings.health * 0.1f, tower.actHealth, 3);
         Kill(tower);
@@ -71,7 +71,7 @@ public class LevelTests1
     [Fact]
     public void Level3WatchTowerCapturedByTheArcherOpensAllSpawners()
     {
-        Battle b = Start(LevelScenes1.Lvl3);
+        Battle b = Start(EarlyLevelScenes.Lvl3);
         Team me = b.gc.myTeam;
         Engine.RunSeconds(0.5f);
         Kill(Spawn(b, 0));
@@ -92,7 +92,7 @@ public class LevelTests1
     [Fact]
     public void Level4AiWaitsForTheIntroAndTheTowerFallIsTheWin()
     {
-        Battle b = Start(LevelScenes1.Lvl4);
+        Battle b = Start(EarlyLevelScenes.Lvl4);
         Engine.RunSeconds(10f);
         Assert.Empty(b.gc.enemyTeam.units);
         b.dialogNext.onClick.Invoke();
@@ -105,7 +105,7 @@ public class LevelTests1
     [Fact]
     public void Level5WinShowsItsDialogBeforeTheResult()
     {
-        Battle b = Start(LevelScenes1.Lvl5);
+        Battle b = Start(EarlyLevelScenes.Lvl5);
         Kill(b.gc.enemyTeam.tower);
         Engine.Step();
         Assert.Equal(0, Result(b));
@@ -120,7 +120,7 @@ public class LevelTests1
     [InlineData(2, -1)]
     public void Level6IsWonOnlyWithEnoughGrass(int tufts, int result)
     {
-        Battle b = Start(LevelScenes1.Lvl6);
+        Battle b = Start(EarlyLevelScenes.Lvl6);
         Lvl6Controller gc = (Lvl6Controller)b.gc;
         for (int i = 0; i < tufts; i++)
         {

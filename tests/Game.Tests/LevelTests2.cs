@@ -26,7 +26,7 @@ public class LevelTests2
     [Fact]
     public void BoarLevelIsWonOnlyWhenTheTowerIsDownAndTheBoarKilled()
     {
-        Battle b = Start(LevelScenes2.Lvl7);
+        Battle b = Start(LaterLevelScenes.Lvl7);
         b.dialogNext.onClick.Invoke();
         BossBoarCtrl boar = ((Lvl7Controller)b.gc).bossBoar;
         b.gc.enemyTeam.tower.Damage(10000f);
@@ -44,7 +44,7 @@ public class LevelTests2
     [Fact]
     public void EscortLevelIsLostWhenTheWizardDies()
     {
-        Battle b = Start(LevelScenes2.Lvl12);
+        Battle b = Start(LaterLevelScenes.Lvl12);
         b.dialogNext.onClick.Invoke();
         Engine.RunSeconds(1f);
         UnitController wizard = b.gc.myTeam.units.Find(u => u is Lvl12Wizard);
@@ -67,7 +67,7 @@ public class LevelTests2
     // The units walk onto the first items; then the orks' tower falls.
     static int ItemsLevelResult(int items)
     {
-        Battle b = Start(LevelScenes2.Lvl11);
+        Battle b = Start(LaterLevelScenes.Lvl11);
         Lvl11Controller gc = (Lvl11Controller)b.gc;
         for (int i = 0; i < items; i++)
             Unit(b, "Weak", gc.Collectables[i].transform.position.x);
@@ -90,7 +90,7 @@ public class LevelTests2
     [Fact]
     public void BigOrkTakesItsSecondStateThenItsThirdAsItsTowerFalls()
     {
-        Battle b = Start(LevelScenes2.Lvl20);
+        Battle b = Start(LaterLevelScenes.Lvl20);
         FieldInfo state = typeof(BossBigCtrl).GetField("stateNum", BindingFlags.Instance | BindingFlags.NonPublic);
         BossBigCtrl big = ((Lvl20Controller)b.gc).bossBig;
         BaseTower tower = b.gc.enemyTeam.tower;
@@ -107,7 +107,7 @@ public class LevelTests2
     [Fact]
     public void LavaBurnsOnlyTheUnitStandingInIt()
     {
-        Battle b = Start(LevelScenes2.Lvl19);
+        Battle b = Start(LaterLevelScenes.Lvl19);
         UnitController inLava = Unit(b, "Weak", 3f), beside = Unit(b, "Weak", 6f);
         Engine.RunSeconds(3.5f);
         Assert.True(inLava.actHealth < inLava.settings.health);
