@@ -105,7 +105,7 @@ public class BattleTests
         dragon.lockMovements = true;
         UnitController[] units = new UnitController[3];
         for (int i = 0; i < units.Length; i++)
-            units[i] = LevelTests2.Unit(b, "Weak", -1f - 1.5f * i);
+            units[i] = LaterLevelTests.Unit(b, "Weak", -1f - 1.5f * i);
         Engine.RunSeconds(5);
         Assert.True(units[0].actHealth < units[0].settings.health);
         Assert.True(units[1].actHealth < units[1].settings.health);

@@ -3,13 +3,13 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class LevelTests1
+public class EarlyLevelTests
 {
     // The level scene, started, with the brief's "ready" clicked.
     internal static Battle Start(Action scene)
     {
         Engine.Reset();
-        PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "LevelTests1.txt");
+        PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "LevelTests.txt");
         UnityEngine.Random.InitState(1);
         Engine.Build(scene);
         Engine.Step();

@@ -3,11 +3,11 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class LevelTests2
+public class LaterLevelTests
 {
     static Battle Start(Action scene)
     {
-        return LevelTests1.Start(scene);
+        return EarlyLevelTests.Start(scene);
     }
 
     internal static UnitController Unit(Battle b, string key, float x)
